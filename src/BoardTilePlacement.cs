@@ -427,6 +427,30 @@ public class BoardTilePlacement : MonoBehaviour
         return boardPosition;
     }
 
+    public TileController RaycastForTile(Ray ray, out Vector3 intersectPointLocal)
+    {
+        intersectPointLocal = Vector3.zero;
+
+        // Tries each layer's plane from the highest down, so the first tile found is the top one
+        // under the ray.
+        for (int zPosition = 0; zPosition < m_depth; zPosition++)
+        {
+            float enter;
+            if (GetPlaneForDepth(zPosition).Raycast(ray, out enter))
+            {
+                Vector3 localPoint = m_tileTransformParent.InverseTransformPoint(ray.GetPoint(enter));
+                BoardTileSlot bp = GetTileSlotAtLocalPoint(localPoint);
+
+                if (bp != null && bp.GetTile() != null)
+                {
+                    intersectPointLocal = localPoint;
+                    return bp.GetTile();
+                }
+            }
+        }
+        return null;
+    }
+
     private Plane GetPlaneForDepth(int depth)
     {
         //create plane of intersection

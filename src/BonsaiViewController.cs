@@ -127,7 +127,7 @@ public class BonsaiViewController : Singleton<BonsaiViewController> {
             m_buttonPanelActivator.Hide(0);
             // Restores the popup height used outside the tree view.
             Singleton<BaseInventoryLogics>.Instance.SetPopupHeight(0.6f);
-            yield return Singleton<FullScreenBlur>.Instance.AnimateOutBlur();
+            yield return Singleton<FullScreenBlur>.Instance.AnimateOutBlur(0.5f);
             m_bonsaiCamera.gameObject.SetActive(false);
             m_bonsaiController.gameObject.SetActive(false);
             foreach (var go in objectToMoveToBonsaiCamera) {

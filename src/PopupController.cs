@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Fenlera.Audio;
 
 public class PopupController : Fenlera.Singleton<PopupController>
 {

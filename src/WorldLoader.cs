@@ -37,7 +37,7 @@ public class WorldLoader : Fenlera.Singleton<WorldLoader> {
 		    for (int k = 0; k < rb.GetNumberOfBlueprints(); k++)
 		    {
 		        LevelBlueprint levelBlueprint = rb.GetBlueprint(k);
-		        List<BoardTileBlueprint> askForTiles = levelBlueprint.AllAskForTiles;
+		        BoardTileBlueprint[] askForTiles = levelBlueprint.AllAskForTiles;
 		        foreach (BoardTileBlueprint ask in askForTiles)
 		        {
 		            TileGiftManager.Instance.AskForTile(ask);

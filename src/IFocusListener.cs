@@ -1,0 +1,6 @@
+using System.Collections;
+
+public interface IFocusListener {
+	IEnumerator OnFocusableLeft();
+	IEnumerator OnFocusableSelected(Focusable focusable);
+}

@@ -1,0 +1,4 @@
+public interface IInventoryListener {
+	void ItemAdded(InventoryItem item);
+	void ItemRemoved(InventoryItem item);
+}

@@ -1,0 +1,6 @@
+namespace TorroVel
+{
+    public class Error
+    {
+    }
+}

@@ -1,0 +1,5 @@
+public enum TutorialMoveType {
+	AddTile,
+	Swipe,
+	Drag
+}

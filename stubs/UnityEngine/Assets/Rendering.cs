@@ -1,0 +1,302 @@
+// Stand-in for the Unity engine: renderers, materials, meshes, textures and text meshes as blank art placeholders (nothing is drawn).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Shadowmap, RGB565, ARGB4444, ARGB1555, Default, ARGB2101010, DefaultHDR, ARGB64, ARGBFloat, RGFloat, RGHalf, RFloat, RHalf, R8 }
+
+	public class Shader : Object
+	{
+		static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
+		static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
+
+		public static Shader Find(string name)
+		{
+			Shader shader;
+			if (!s_shaders.TryGetValue(name, out shader) || shader == null)
+				s_shaders[name] = shader = new Shader { name = name };
+			return shader;
+		}
+
+		public static int PropertyToID(string name)
+		{
+			int id;
+			if (!s_ids.TryGetValue(name, out id))
+				s_ids[name] = id = s_ids.Count + 1;
+			return id;
+		}
+	}
+
+	public class Material : Object
+	{
+		readonly Dictionary<int, object> m_properties = new Dictionary<int, object>();
+
+		public Shader shader { get; set; }
+		public int renderQueue { get; set; } = -1;
+
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+			color = Color.white;
+		}
+
+		public Material(Material source)
+		{
+			shader = source.shader;
+			name = source.name;
+			renderQueue = source.renderQueue;
+			foreach (var pair in source.m_properties)
+				m_properties[pair.Key] = pair.Value;
+		}
+
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+
+		T Get<T>(int id) { object v; return m_properties.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
+
+		public bool HasProperty(string name) { return HasProperty(Shader.PropertyToID(name)); }
+		public bool HasProperty(int id) { return m_properties.ContainsKey(id); }
+		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
+		public void SetColor(int id, Color value) { m_properties[id] = value; }
+		public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
+		public Color GetColor(int id) { return Get<Color>(id); }
+		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
+		public void SetFloat(int id, float value) { m_properties[id] = value; }
+		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
+		public float GetFloat(int id) { return Get<float>(id); }
+		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
+		public void SetTexture(int id, Texture value) { m_properties[id] = value; }
+		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
+		public Texture GetTexture(int id) { return Get<Texture>(id); }
+		public void SetVector(string name, Vector4 value) { m_properties[Shader.PropertyToID(name)] = value; }
+		public Vector4 GetVector(string name) { return Get<Vector4>(Shader.PropertyToID(name)); }
+	}
+
+	public class Renderer : Component
+	{
+		static Material s_default;
+		[SerializeField] Material[] m_materials;
+		readonly HashSet<Material> m_instances = new HashSet<Material>();
+
+		public bool enabled = true;
+		public int sortingOrder;
+
+		// A renderer starts with one slot holding the engine's shared default material.
+		Material[] Slots
+		{
+			get
+			{
+				if (m_materials == null)
+				{
+					if (s_default == null)
+						s_default = new Material(Shader.Find("Standard")) { name = "Default-Material" };
+					m_materials = new[] { s_default };
+				}
+				return m_materials;
+			}
+		}
+
+		Material Instance(int i)
+		{
+			Material m = Slots[i];
+			if (m != null && !m_instances.Contains(m))
+			{
+				m = new Material(m) { name = m.name + " (Instance)" };
+				m_instances.Add(m);
+				m_materials[i] = m;
+			}
+			return m;
+		}
+
+		public Material sharedMaterial
+		{
+			get { return Slots.Length > 0 ? Slots[0] : null; }
+			set { if (Slots.Length == 0) m_materials = new Material[1]; m_materials[0] = value; }
+		}
+
+		public Material[] sharedMaterials
+		{
+			get { return (Material[])Slots.Clone(); }
+			set { m_materials = (Material[])value.Clone(); }
+		}
+
+		public Material material
+		{
+			get { return Slots.Length > 0 ? Instance(0) : null; }
+			set { sharedMaterial = value; if (value != null) m_instances.Add(value); }
+		}
+
+		public Material[] materials
+		{
+			get
+			{
+				for (int i = 0; i < Slots.Length; i++)
+					Instance(i);
+				return (Material[])m_materials.Clone();
+			}
+			set { sharedMaterials = value; foreach (Material m in value) if (m != null) m_instances.Add(m); }
+		}
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public class Sprite : Object { }
+
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite;
+		public Color color = Color.white;
+	}
+
+	public class Mesh : Object
+	{
+		Vector3[] m_vertices = new Vector3[0];
+		Vector3[] m_normals = new Vector3[0];
+		Vector2[] m_uv = new Vector2[0];
+		Color[] m_colors = new Color[0];
+		int[] m_triangles = new int[0];
+
+		public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = (Vector3[])value.Clone(); } }
+		public Vector3[] normals { get { return (Vector3[])m_normals.Clone(); } set { m_normals = (Vector3[])value.Clone(); } }
+		public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = (Vector2[])value.Clone(); } }
+		public Color[] colors { get { return (Color[])m_colors.Clone(); } set { m_colors = (Color[])value.Clone(); } }
+		public int[] triangles { get { return (int[])m_triangles.Clone(); } set { m_triangles = (int[])value.Clone(); } }
+		public int vertexCount { get { return m_vertices.Length; } }
+		public Bounds bounds { get; set; }
+
+		public void Clear()
+		{
+			m_vertices = new Vector3[0];
+			m_normals = new Vector3[0];
+			m_uv = new Vector2[0];
+			m_colors = new Color[0];
+			m_triangles = new int[0];
+		}
+
+		public void MarkDynamic() { }
+		public void Optimize() { }
+
+		public void RecalculateNormals()
+		{
+			var sums = new Vector3[m_vertices.Length];
+			for (int i = 0; i + 2 < m_triangles.Length; i += 3)
+			{
+				int a = m_triangles[i], b = m_triangles[i + 1], c = m_triangles[i + 2];
+				Vector3 n = Vector3.Cross(m_vertices[b] - m_vertices[a], m_vertices[c] - m_vertices[a]);
+				sums[a] += n;
+				sums[b] += n;
+				sums[c] += n;
+			}
+			for (int i = 0; i < sums.Length; i++)
+				sums[i] = sums[i].normalized;
+			m_normals = sums;
+		}
+
+		public void RecalculateBounds()
+		{
+			if (m_vertices.Length == 0)
+			{
+				bounds = new Bounds(Vector3.zero, Vector3.zero);
+				return;
+			}
+			Vector3 min = m_vertices[0], max = m_vertices[0];
+			foreach (Vector3 v in m_vertices)
+			{
+				min = Vector3.Min(min, v);
+				max = Vector3.Max(max, v);
+			}
+			bounds = new Bounds((min + max) * 0.5f, max - min);
+		}
+	}
+
+	public class MeshFilter : Component
+	{
+		Mesh m_owned;
+
+		public Mesh sharedMesh;
+
+		// Reading mesh gives this filter its own copy of the shared mesh, as the engine does.
+		public Mesh mesh
+		{
+			get
+			{
+				if (sharedMesh == null || sharedMesh != m_owned)
+				{
+					Mesh copy = new Mesh();
+					if (sharedMesh != null)
+					{
+						copy.name = sharedMesh.name + " Instance";
+						copy.vertices = sharedMesh.vertices;
+						copy.normals = sharedMesh.normals;
+						copy.uv = sharedMesh.uv;
+						copy.colors = sharedMesh.colors;
+						copy.triangles = sharedMesh.triangles;
+						copy.bounds = sharedMesh.bounds;
+					}
+					sharedMesh = m_owned = copy;
+				}
+				return m_owned;
+			}
+			set { sharedMesh = m_owned = value; }
+		}
+	}
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public TextureWrapMode wrapMode { get; set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+	}
+
+	public class RenderTexture : Texture
+	{
+		bool m_created;
+
+		public int depth { get; set; }
+		public RenderTextureFormat format { get; set; }
+		public bool generateMips { get; set; }
+
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.Default)
+		{
+			this.width = width;
+			this.height = height;
+			this.depth = depth;
+			this.format = format;
+		}
+
+		public bool Create() { return m_created = true; }
+		public bool IsCreated() { return m_created; }
+		public void Release() { m_created = false; }
+		public void DiscardContents() { }
+	}
+
+	public static class Graphics
+	{
+		public static void Blit(Texture source, RenderTexture dest) { }
+		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
+	}
+
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+	public class TextMesh : Component
+	{
+		public string text = "";
+		public Color color = Color.white;
+		public int fontSize;
+		public float characterSize = 1f;
+		public TextAnchor anchor;
+	}
+}

@@ -1,0 +1,50 @@
+// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent, UnityAction) and UnityEngine.EventSystems (drag handler interfaces, event data).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+
+	[Serializable]
+	public class UnityEvent
+	{
+		readonly List<UnityAction> m_listeners = new List<UnityAction>();
+
+		public void AddListener(UnityAction call) { m_listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
+		public void RemoveAllListeners() { m_listeners.Clear(); }
+
+		public void Invoke()
+		{
+			foreach (UnityAction call in m_listeners.ToArray())
+				call();
+		}
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler { }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+	public class UIBehaviour : MonoBehaviour { }
+
+	public class EventSystem : UIBehaviour { }
+
+	public class BaseEventData
+	{
+		public BaseEventData(EventSystem eventSystem) { }
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 pressPosition { get; set; }
+
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+	}
+}

@@ -1,0 +1,98 @@
+// Stand-in for the Unity engine: Canvas, CanvasGroup and UnityEngine.UI components, which keep their values (no layout, no drawing).
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+	public class Canvas : Behaviour
+	{
+		public int sortingOrder;
+	}
+
+	public class CanvasRenderer : Component { }
+
+	public class CanvasGroup : Behaviour
+	{
+		public float alpha = 1f;
+		public bool interactable = true;
+		public bool blocksRaycasts = true;
+		public bool ignoreParentGroups;
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public class Graphic : UIBehaviour
+	{
+		public Color color = Color.white;
+		public bool raycastTarget = true;
+	}
+
+	public class MaskableGraphic : Graphic { }
+
+	public class Text : MaskableGraphic
+	{
+		public string text = "";
+		public int fontSize = 14;
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public Sprite sprite;
+		public float fillAmount = 1f;
+	}
+
+	public class RawImage : MaskableGraphic
+	{
+		public Texture texture;
+	}
+
+	public class Selectable : UIBehaviour
+	{
+		public bool interactable = true;
+		public Graphic targetGraphic;
+
+		// The editor points a new Selectable at the Graphic beside it; done here on first use.
+		public Image image
+		{
+			get { if (targetGraphic == null) targetGraphic = GetComponent<Graphic>(); return targetGraphic as Image; }
+			set { targetGraphic = value; }
+		}
+
+		// As the engine: also off when an enclosing CanvasGroup is not interactable.
+		public bool IsInteractable()
+		{
+			if (!interactable)
+				return false;
+			for (Transform t = transform; t != null; t = t.parent)
+				foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+				{
+					if (group.enabled && !group.interactable)
+						return false;
+					if (group.enabled && group.ignoreParentGroups)
+						return true;
+				}
+			return true;
+		}
+	}
+
+	public class Button : Selectable
+	{
+		[Serializable]
+		public class ButtonClickedEvent : UnityEvent { }
+
+		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+	}
+
+	public class ScrollRect : UIBehaviour
+	{
+		public RectTransform content;
+		public bool horizontal = true;
+		public bool vertical = true;
+		public Vector2 velocity;
+		public Vector2 normalizedPosition;
+		public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition = new Vector2(value, normalizedPosition.y); } }
+		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition = new Vector2(normalizedPosition.x, value); } }
+	}
+}
