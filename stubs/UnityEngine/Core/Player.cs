@@ -116,9 +116,11 @@ namespace UnityEngine
 				if (text == null && button == null && !comps.OfType<Renderer>().Any(r => r.enabled) && !comps.OfType<Collider>().Any(c => c.enabled)) continue;
 				var path = string.Join("/", Ancestry(go.transform).Select(t => t.name));
 				var sb = new StringBuilder(path);
-				if (cam != null)
+				// Under a canvas (screen-space overlay, the engine's default) world positions are screen pixels.
+				bool ui = go.GetComponentInParent<Canvas>() != null;
+				if (ui || cam != null)
 				{
-					var p = cam.WorldToScreenPoint(go.transform.position);
+					var p = ui ? new Vector3(go.transform.position.x, go.transform.position.y, 0f) : cam.WorldToScreenPoint(go.transform.position);
 					sb.Append(string.Format(CultureInfo.InvariantCulture, " ({0}, {1}, {2:0.##})", Math.Round(p.x), Math.Round(p.y), p.z));
 				}
 				if (text != null) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
