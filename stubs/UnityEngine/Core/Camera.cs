@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Camera (projection between screen, viewport and world; draws nothing).
+// Stand-in for the Unity engine: Camera (perspective projection between screen and world; draws nothing).
 using System.Collections.Generic;
 using System.Linq;
 

@@ -54,7 +54,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (!owner.m_go.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
 			var co = new Coroutine { m_owner = owner, m_root = routine, m_method = method };

@@ -141,6 +141,8 @@ namespace UnityEngine
 			Application.s_quit = false;
 			Application.persistentDataPath = "";
 			s_quitSent = false;
+			Resources.ResetCache();
+			PlayerPrefs.ResetCache();
 			Resetting?.Invoke();
 		}
 
