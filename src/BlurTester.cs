@@ -22,7 +22,7 @@ public class BlurTester : MonoBehaviour {
 	{
 		if(test && !internalTest)
 		{
-			blur.CaptureAndBlurBackground(true, false);
+			StartCoroutine(blur.CaptureAndBlurBackground(true, false));
 			foreach(GameObject g in objectsToHide)
 			{
 			}

@@ -250,13 +250,13 @@ public class ScrollViewSnapper : MonoBehaviour, IBeginDragHandler, IEndDragHandl
 			}
 			if (scrollRect.content.anchorMax.y > rectTransform.anchorMax.y)
 			{
-				tVelocity = new Vector2(tVelocity.y, Mathf.Max(tVelocity.y, 0));
+				tVelocity = new Vector2(tVelocity.x, Mathf.Max(tVelocity.y, 0));
 			}
 			if (scrollRect.content.anchorMin.y < rectTransform.anchorMin.y)
 			{
-				tVelocity = new Vector2(tVelocity.y, Mathf.Min(tVelocity.y, 0));
+				tVelocity = new Vector2(tVelocity.x, Mathf.Min(tVelocity.y, 0));
 			}
-			velocityVec += scrollRect.velocity;
+			velocityVec += tVelocity;
 		}
 		return velocityVec;
 	}

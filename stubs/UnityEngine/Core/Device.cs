@@ -44,7 +44,7 @@ namespace UnityEngine
 		internal static void Press(KeyCode key) { s_held.Add(key); s_down.Add(key); }
 		internal static void Release(KeyCode key) { s_held.Remove(key); s_up.Add(key); }
 		internal static void EndFrame() { s_down.Clear(); s_up.Clear(); }
-		internal static void Reset() { s_held.Clear(); EndFrame(); mousePosition = Vector3.zero; }
+		internal static void Reset() { s_held.Clear(); EndFrame(); mousePosition = Vector3.zero; acceleration = new Vector3(0f, 0f, -1f); }
 	}
 
 	public static class Screen

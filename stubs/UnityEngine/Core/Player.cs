@@ -32,6 +32,9 @@ namespace UnityEngine
 			return root;
 		}
 
+		// The device's accelerometer reading (at rest (0, 0, -1)), as a shaken phone gives it.
+		public static void Accelerate(Vector3 acceleration) { Input.acceleration = acceleration; }
+
 		public static int Run(string[] args, IList<string> sceneNamesInBuildOrder)
 		{
 			string data = null, scene = null;
