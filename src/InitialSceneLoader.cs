@@ -29,15 +29,7 @@ public class InitialSceneLoader : MonoBehaviour
     /// </summary>
     private IEnumerator Start()
     {
-        var configuration = JsonConvert.DeserializeObject<Dictionary<string, string>>(Resources.Load<TextAsset>(c_appConfigurationPath).text);
-        var conclusions = new Dictionary<string, EligibilityConclusionString>();
-        foreach (var pair in configuration)
-        {
-            conclusions[pair.Key] = new EligibilityConclusionString(pair.Value);
-        }
-        Singleton<AppConfiguration>.Instance.LoadAppConfiguration(conclusions);
-
-        Singleton<IAPOffers>.Instance.SetUpFromJson(JsonConvert.DeserializeObject<List<IAPOfferType>>(Resources.Load<TextAsset>(c_iapOffersPath).text));
+        LoadSettings();
 
         while (!Singleton<SystemLoader>.Instance.IsInitialised())
         {
@@ -47,5 +39,19 @@ public class InitialSceneLoader : MonoBehaviour
         // Once every world is complete the index points past the last one, which opens again.
         int worldIndex = Singleton<SaveDataManager>.Instance.GetSaveData().GetCurrentWorldIndex();
         Singleton<WorldLoader>.Instance.LoadWorld(Mathf.Min(worldIndex, Singleton<GameData>.Instance.GetWorldCount() - 1));
+    }
+
+    // The board test scene loads the same settings.
+    public static void LoadSettings()
+    {
+        var configuration = JsonConvert.DeserializeObject<Dictionary<string, string>>(Resources.Load<TextAsset>(c_appConfigurationPath).text);
+        var conclusions = new Dictionary<string, EligibilityConclusionString>();
+        foreach (var pair in configuration)
+        {
+            conclusions[pair.Key] = new EligibilityConclusionString(pair.Value);
+        }
+        Singleton<AppConfiguration>.Instance.LoadAppConfiguration(conclusions);
+
+        Singleton<IAPOffers>.Instance.SetUpFromJson(JsonConvert.DeserializeObject<List<IAPOfferType>>(Resources.Load<TextAsset>(c_iapOffersPath).text));
     }
 }

@@ -49,7 +49,7 @@ public class SaveDataModel
 
     public int GetWorldDataIndex(WorldData wd)
     {
-        for (int i = 0; i < m_allWorldData.Length; i++)
+        for (int i = 0; m_allWorldData != null && i < m_allWorldData.Length; i++)
         {
             if (m_allWorldData[i] == wd)
             {

@@ -152,8 +152,9 @@ namespace UnityEngine
 
 		internal static void Broadcast(string name, bool hasArg = false, object arg = null)
 		{
+			// Sent to the components of active objects only, enabled or not.
 			foreach (var c in LiveComponents())
-				if (!c.m_destroyed) Call(c, name, hasArg, arg);
+				if (!c.m_destroyed && c.m_go.activeInHierarchy) Call(c, name, hasArg, arg);
 		}
 
 		static void Each(int index)
