@@ -86,6 +86,8 @@ public static partial class Scenes {
 				Set(creator, "m_tilePlacement", placement);
 				BoardDragController drag = go.AddComponent<BoardDragController>();
 				Set(drag, "m_dragTransform", tiles);
+				// Board tiles are swiped, not picked up; placed tiles go back with undo.
+				drag.canPickupTiles = false;
 				LoadedBoard board = go.AddComponent<LoadedBoard>();
 				BoardLogic logic = go.AddComponent<BoardLogic>();
 				TileTintController tint = go.AddComponent<TileTintController>();
