@@ -154,7 +154,7 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
 
             SaveUpdatedTileLayout();
         }
-        else
+        else if (tile.tileData.Type != TileType.ShuffleTile)
         {
             Fenlera.Singleton<BoardButtonController>.Instance.SetUndoEnabled(true);
         }
