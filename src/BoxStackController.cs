@@ -175,12 +175,12 @@ public class BoxStackController : MonoBehaviour {
 					m_countTextTransform.localScale = Vector3.Lerp (Vector3.one, Vector3.zero, t);
 					yield return null;
 				}
-				m_countTextTransform.gameObject.SetActive (true);
+				m_countTextTransform.gameObject.SetActive (false);
 				m_visible = false;
 			}
 			yield return boxController.OpenBox ();
 			m_boxes.Remove (boxController);
-			Destroy (boxController);
+			Destroy (boxController.gameObject);
 			m_animating = false;
 			// Runs the refresh again after m_animating is cleared so the stack tops itself back
 			// up.

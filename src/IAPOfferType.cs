@@ -82,10 +82,10 @@ public sealed class IAPOfferType
                 try
                 {
                     System.Globalization.RegionInfo ri = new System.Globalization.RegionInfo(ci.LCID);
-                    if (!m_cultureMap.ContainsKey(ri.CurrencySymbol))
+                    if (!m_cultureMap.ContainsKey(ri.ISOCurrencySymbol))
                     {
-                        Debug.LogError("ADDING CULTURE FOR: " + ri.CurrencySymbol);
-                        m_cultureMap.Add(ri.CurrencySymbol, ci);
+                        Debug.LogError("ADDING CULTURE FOR: " + ri.ISOCurrencySymbol);
+                        m_cultureMap.Add(ri.ISOCurrencySymbol, ci);
                     }
                 }
                 catch

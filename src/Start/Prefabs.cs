@@ -240,6 +240,7 @@ public static partial class Scenes {
 				PhysicsSpringDragController spring = session.AddComponent<PhysicsSpringDragController>();
 				spring.resetRotationCurve = Linear();
 				Set(spring, "m_rigidBody", body);
+				Set(spring, "m_constantForce", session.AddComponent<ConstantForce>());
 				TileSlotDragSession dragSession = session.AddComponent<TileSlotDragSession>();
 				dragSession.dragController = spring;
 				Set(dragSession, "dummyDraggable", Add<Draggable>("Dummy", session.transform));
@@ -248,7 +249,14 @@ public static partial class Scenes {
 				timer.gameObject.SetActive(false);
 				Set(slot, "m_dragSession", dragSession);
 				Set(slot, "m_meshRenderers", new[] { flower });
-				Set(slot, "m_animation", go.AddComponent<Animation>());
+				// TileGrown scales the grown tile's drag session up from zero.
+				AnimationClip grown = new AnimationClip { name = "TileGrown" };
+				foreach(string axis in new[] { "x", "y", "z" }) {
+					grown.SetCurve("DragSession", typeof(Transform), "localScale." + axis, AnimationCurve.EaseInOut(0f, 0f, 0.3f, 1f));
+				}
+				Animation animation = go.AddComponent<Animation>();
+				animation.AddClip(grown, grown.name);
+				Set(slot, "m_animation", animation);
 				Set(slot, "m_particleSystem", Particles("Particles", go.transform));
 				Set(slot, "m_flowerTransform", flower.transform);
 				Set(slot, "m_timerTextMesh", timer);

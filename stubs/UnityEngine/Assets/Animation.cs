@@ -8,6 +8,31 @@ namespace UnityEngine
 	{
 		// Settable here (read-only in the engine) so set-up code can give blank clips a duration.
 		public float length { get; set; }
+
+		readonly List<(string path, string property, AnimationCurve curve)> m_curves = new List<(string, string, AnimationCurve)>();
+
+		// Legacy clip curves on a Transform ("localPosition.x", "localScale.y"...); the clip lasts to its last key.
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+		{
+			m_curves.Add((relativePath, propertyName, curve));
+			if (curve.length > 0)
+				length = Math.Max(length, curve[curve.length - 1].time);
+		}
+
+		internal void Sample(Transform root, float time)
+		{
+			foreach (var c in m_curves)
+			{
+				Transform t = string.IsNullOrEmpty(c.path) ? root : root.Find(c.path);
+				int axis = "xyz".IndexOf(c.property[c.property.Length - 1]);
+				if (t == null || axis < 0)
+					continue;
+				bool scale = c.property.StartsWith("localScale");
+				Vector3 v = scale ? t.localScale : t.localPosition;
+				v[axis] = c.curve.Evaluate(time);
+				if (scale) t.localScale = v; else t.localPosition = v;
+			}
+		}
 	}
 
 	public class AnimationState
@@ -70,6 +95,7 @@ namespace UnityEngine
 				if (Time.time - m_startTime < duration)
 					return;
 				m_startTime += duration;
+				m_current.clip?.Sample(transform, m_current.length);
 				m_current = null;
 				if (m_queue.Count > 0)
 				{
@@ -80,6 +106,13 @@ namespace UnityEngine
 		}
 
 		public bool isPlaying { get { Advance(); return m_current != null; } }
+
+		// Applies the playing clip's curves each frame, after the scripts' Update.
+		void LateUpdate()
+		{
+			if (isPlaying && m_current.clip != null)
+				m_current.clip.Sample(transform, (Time.time - m_startTime) * m_current.speed);
+		}
 
 		public bool IsPlaying(string name) { Advance(); return m_current != null && m_current.name == name; }
 
