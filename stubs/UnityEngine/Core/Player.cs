@@ -141,7 +141,6 @@ namespace UnityEngine
 			SceneManager.Reset();
 			Time.Reset();
 			Input.Reset();
-			Resources.ResetCache();
 			Application.s_quit = false;
 			Application.persistentDataPath = "";
 			s_quitSent = false;
