@@ -686,7 +686,7 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
             lastTile = false;
         }
 
-        lastIteration = false;
+        lastIteration = iteration >= 5;
         if (Fenlera.Singleton<BaseInventoryLogics>.Instance.GetAllTiles().Count > tileIndex)
         {
             TileController tile = Fenlera.Singleton<BaseInventoryLogics>.Instance.GetAllTiles()[tileIndex];

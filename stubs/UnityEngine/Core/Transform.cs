@@ -110,6 +110,8 @@ namespace UnityEngine
 		{
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
+			// Unparented, an object stays in its former root's scene (kept across loads if that root was).
+			if (p == null && m_parent != null) m_go.m_dontDestroy = root.m_go.m_dontDestroy;
 			m_parent?.m_children.Remove(this);
 			m_parent = p;
 			p?.m_children.Add(this);

@@ -21,6 +21,7 @@ namespace UnityEngine
 		}
 	}
 
+	[Serializable]
 	public class AnimationCurve
 	{
 		List<Keyframe> m_keys = new List<Keyframe>();
