@@ -121,6 +121,7 @@ public class LoadedBoard : Focusable {
         m_playing = false;
 
         SetInteractionEnabled(false);
+        SendMessage("OnBoardLeft", SendMessageOptions.DontRequireReceiver);
 
         //So that it looks snappy
         BaseInventoryLogics.Instance.HideInventory();
@@ -174,6 +175,7 @@ public class LoadedBoard : Focusable {
 
         m_boardDrag.SetInventory(BaseInventoryLogics.Instance.inventoryController);
         m_boardLogics.Initialise(BaseInventoryLogics.Instance);
+        SendMessage("OnBoardEntered", SendMessageOptions.DontRequireReceiver);
 
         m_tapOnFocusable.SetTapEnabled(false);
 

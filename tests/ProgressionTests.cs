@@ -54,6 +54,14 @@ public class ProgressionTests
 	static string DragTo(string from, string to) { return "drag " + from + " " + from.Split(' ')[0] + " 600 " + to + " " + to + " " + to; }
 
 	[Fact]
+	public void TheTileMeterStartsFromTheSavedWaterAndAddsEachWordsPoints() {
+		GameHarness.Boot();
+		GameHarness.Run("wait 3", Board1, "wait 3", PlaceT, "wait 2", SwipeCat, "wait 3");
+		// A new save's 10 drops plus CAT's one point.
+		Assert.Equal(11, Save().BonsaiWaterDrops);
+	}
+
+	[Fact]
 	public void SwipingTheGlyphWordUnlocksTheBoardWhoseTileIsTakenAndFocusMovesOn() {
 		GameHarness.Boot();
 		GameHarness.Run("wait 3", Board1, "wait 3", PlaceT, "wait 2");

@@ -121,7 +121,7 @@ public static partial class Scenes {
 					meter.quads[i].gameObject.AddComponent<MeshRenderer>();
 					meter.backQuads[i] = Go("BarBack" + i, meter.container).transform;
 				}
-				meter.maxPoints = 10;
+				meter.maxPoints = 30;
 				meter.size = 2f;
 				Set(meter, "m_boardLoader", board);
 
