@@ -121,6 +121,7 @@ public class BonsaiViewController : Singleton<BonsaiViewController> {
         // Leaving is ignored while boxes are animating, so a back press then does nothing.
         if (!m_boxStackController.IsAnimating()) {
             yield return m_bonsaiController.PickTilesIfAnyDone();
+            Singleton<SaveDataManager>.Instance.Save();
             m_bonsaiController.Hide();
             yield return new WaitForSeconds(0.2f);
             Singleton<BaseInventoryLogics>.Instance.HideInventory();

@@ -6,7 +6,7 @@ using Fenlera;
 /// A tap on this object's collider asks FocusableManager to focus the Focusable it belongs to.
 /// </summary>
 public class TapOnFocusable : MonoBehaviour {
-	private bool m_tapEnabled;
+	private bool m_tapEnabled = true;
 	private bool m_showHint;
 
 	public void SetTapEnabled(bool enabled) {

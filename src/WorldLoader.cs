@@ -91,8 +91,8 @@ public class WorldLoader : Fenlera.Singleton<WorldLoader> {
 		// CompletedRoom is expected to advance the current room index, which the else branch then
 		// reads as the next room.
 		wd.CompletedRoom();
+		SaveDataManager.Instance.Save();
 		if(wd.IsWorldComplete){
-			SaveDataManager.Instance.Save();
 			int worldIndex = SaveDataManager.Instance.GetSaveData().GetCurrentWorldIndex();
 
             StartCoroutine(TransitionToNewWorldCoroutine());

@@ -221,6 +221,26 @@ public class ProgressionTests
 		Assert.Equal("World2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 
+	// Both boards unlocked, the game quits before the door: after a restart the door is tapped and takes
+	// its letters; the next room, saved as the door opens, is current after another restart.
+	[Fact]
+	public void ARestartKeepsTheDoorTappableAndTheRoomItOpened() {
+		GameHarness.Boot();
+		GameHarness.Run("wait 3");
+		Board(0).Unlock();
+		Board(1).Unlock();
+		GameHarness.Run("wait 6", "quit");
+
+		GameHarness.Boot(null, GameHarness.DataDir);
+		GameHarness.Run("wait 3", "tap 540 1207", "wait 4");
+		GameHarness.Run(DragTo(At("Inventory/", "S"), "835 1052"), "wait 3", DragTo(At("Inventory/", "N"), "245 1052"), "wait 14", "quit");
+		Assert.Equal(1, (int)Saved()["m_allWorldData"][0]["m_currentRoom"]);
+
+		GameHarness.Boot(null, GameHarness.DataDir);
+		GameHarness.Run("wait 3");
+		Assert.Same(WorldInstance.Instance.GetRooms()[1], WorldLoader.Instance.GetCurrentRoom());
+	}
+
 	// The idle hint searches the board and tray one step a frame and ends whether or not a move
 	// exists; with none, no hint is set.
 	[Theory]

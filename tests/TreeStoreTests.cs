@@ -57,6 +57,14 @@ public class TreeStoreTests
 		GameHarness.Run("press BackButton", "wait 3");
 		Assert.DoesNotContain("BonsaiCamera/Tree", UnityEngine.Player.Screen());
 		Assert.EndsWith("[button]", Line("TreeButton"));
+
+		// Closing the tree saved it: a restart keeps its level, the water and the picked tiles.
+		GameHarness.Run("quit");
+		GameHarness.Boot(null, GameHarness.DataDir);
+		GameHarness.Run("wait 3");
+		Assert.Equal(1, Save.BonsaiTreeData.currentLevel);
+		Assert.Equal(7, Save.BonsaiWaterDrops);
+		Assert.Equal(2, UsableTiles());
 	}
 
 	// Each drop takes TIME_PERCENT_PER_WATER of NEXT_REWARD_HOURS (0.25 x 36 s) off every growing tile; level 2 needs 4 drops
