@@ -6,11 +6,11 @@ using UnityEngine;
 using Xunit;
 
 // The first room's second board (W1L2, 3x3, two layers, top layer empty) seen from its focus:
-// bottom row y0 H(chest) A T, y1 A R(stone 2) E, y2 B(glyph) E D(glyph); board x runs right to left.
+// bottom row y0 H(chest) A T, y1 A R(stone 2) E, top row y2 B(glyph) E D(glyph); board x runs left to right.
 public class BoardTests
 {
-	static readonly int[] s_columnX = { 688, 540, 392 };
-	static readonly int[] s_rowY = { 1190, 1065, 930 };
+	static readonly int[] s_columnX = { 392, 540, 688 };
+	static readonly int[] s_rowY = { 930, 1065, 1190 };
 
 	static string At(int x, int y) { return s_columnX[x] + " " + s_rowY[y]; }
 
@@ -85,7 +85,7 @@ public class BoardTests
 		DragFromTray('S', 2, 1);
 		Assert.Equal('S', Placement.GetTileController(2, 1, 0).tileData.Letter);
 		Match shown = Regex.Match(Player.Screen(), @"Plinth\(Clone\)/Tiles/DefaultTile\(Clone\)/Text \((\d+), (\d+),[^)]*\) ""S""");
-		Assert.InRange(int.Parse(shown.Groups[1].Value), 375, 395);	// moved onto its slot
+		Assert.InRange(int.Parse(shown.Groups[1].Value), 685, 705);	// moved onto its slot
 		Assert.InRange(int.Parse(shown.Groups[2].Value), 1089, 1109);
 		Assert.Equal(0, BaseInventoryLogics.Instance.TileCount());
 		Assert.True(BoardButtonController.Instance.undoButton.interactable);
@@ -192,7 +192,7 @@ public class BoardTests
 		BoardTilePlacement placement = Board("W1L3").GetComponent<BoardTilePlacement>();
 		Assert.Equal(TileType.UnlockTile, placement.GetTileController(0, 0, 1).tileData.Type);
 
-		GameHarness.Run("drag 756 1193 612 1193 468 1193", "wait 4");	// O N E
+		GameHarness.Run("drag 305 933 462 933 618 933", "wait 4");	// O N E
 		Assert.Null(placement.GetTileController(0, 0, 1));
 		TileData unlock = LocalInventory.GetTilesWithType(TileType.UnlockTile).Single();
 		Assert.Equal('O', unlock.Letter);

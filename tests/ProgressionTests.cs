@@ -15,8 +15,8 @@ public class ProgressionTests
 	// Room 1: the first board's plate and, once focused, its tutorial moves, its glyph word and the
 	// unlock tile in the opened plinth.
 	const string Board1 = "tap 279 1052", Board2 = "tap 801 1052";
-	const string PlaceT = "drag 540 118 540 600 396 1193 396 1193 396 1193";
-	const string SwipeCat = "drag 684 1193 540 1193 396 1193", SwipeDog = "drag 696 933 540 933 384 933";
+	const string PlaceT = "drag 540 118 540 600 696 933 696 933 696 933";
+	const string SwipeCat = "drag 384 933 540 933 696 933", SwipeDog = "drag 396 1193 540 1193 684 1193";
 	const string SwipeBed = SwipeDog, TakeUnlockTile = "drag 540 1004 540 700 540 400 540 118";
 	const string Sockets = "Plinth(Clone)/Sockets/GlyphSocket(Clone)/Active";
 
@@ -99,16 +99,16 @@ public class ProgressionTests
 		string n = At("Inventory/", "N");
 		string output = GameHarness.Run("drag " + n + " " + n.Split(' ')[0] + " 1052", "wait 3");
 		Assert.Equal(2, Count("Inventory/InventorySlot(Clone)/UnlockTile(Clone)/Text"));
-		output += GameHarness.Run(DragTo(At("Inventory/", "S"), "835 1052"), "wait 3");
+		output += GameHarness.Run(DragTo(At("Inventory/", "S"), "245 1052"), "wait 3");
 		Assert.Equal(2, Points("Room1/Path/Door/Tiles/UnlockTile(Clone)/Mesh").Intersect(Points("Room1/Path/Door/Tiles/DoorSlot(Clone)/Sprite")).Count());
-		output += GameHarness.Run(DragTo(At("Inventory/", "N"), "245 1052"), "wait 14");
+		output += GameHarness.Run(DragTo(At("Inventory/", "N"), "835 1052"), "wait 14");
 		Assert.Contains("[Audio] GATEOPENMAGIC", output);
 		Assert.Contains("[Analytics] OnRoomComplete {RoomID=World1_W1Room1", output);
 		Assert.Same(WorldInstance.Instance.GetRooms()[1], WorldLoader.Instance.GetCurrentRoom());
 
 		// Room 2: WIND unlocks its board; its O finishes "GO" and the world.
-		output = GameHarness.Run("tap 540 1070", "wait 4", "drag 775 933 618 933 462 933 305 933", "wait 8", TakeUnlockTile, "wait 6");
-		output += GameHarness.Run(DragTo(At("Inventory/", "O"), "392 1052"), "wait 20");
+		output = GameHarness.Run("tap 540 1070", "wait 4", "drag 324 1193 468 1193 612 1193 756 1193", "wait 8", TakeUnlockTile, "wait 6");
+		output += GameHarness.Run(DragTo(At("Inventory/", "O"), "688 1052"), "wait 20");
 		Assert.Contains("[Analytics] OnRoomComplete {RoomID=World1_W1Room2", output);
 		Assert.Contains("[Audio] MAINTHEME", output);
 		Assert.Equal(1, Save().GetCurrentWorldIndex());
@@ -117,9 +117,9 @@ public class ProgressionTests
 		// three sockets; its P finishes "UP" and the game.
 		output = GameHarness.Run("tap 540 1070", "wait 9");
 		Assert.True(Shows("Layer/TreeHint/HintHand/Hand"));
-		output += GameHarness.Run("drag 752 1252 611 1252 469 1252", "wait 6", "drag 780 861 620 861 460 861 300 861", "wait 8",
+		output += GameHarness.Run("drag 300 861 460 861 620 861", "wait 6", "drag 328 1252 469 1252 611 1252 752 1252", "wait 8",
 			TakeUnlockTile, "wait 6");
-		output += GameHarness.Run(DragTo(At("Inventory/", "P"), "392 1052"), "wait 20");
+		output += GameHarness.Run(DragTo(At("Inventory/", "P"), "688 1052"), "wait 20");
 		Assert.Contains("[Analytics] OnRoomComplete {RoomID=World2_W2Room1", output);
 		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("PopupText (0, 0, 0) \"Congratulations, you have reached the end of this game!", Player.Screen());
@@ -165,7 +165,7 @@ public class ProgressionTests
 	public void OneOfTwoGlyphsLightsOneSocketAndTheBoardStaysLockedAcrossARestart() {
 		GameHarness.Boot();
 		// RED on the second board holds its D glyph, not its B.
-		string output = GameHarness.Run("wait 3", Board2, "wait 3", "drag 540 1052 540 933 384 933", "wait 5");
+		string output = GameHarness.Run("wait 3", Board2, "wait 3", "drag 540 1052 540 1193 684 1193", "wait 5");
 		Assert.Contains("WORDCOMPLETE", output);
 		Assert.Equal(1, Count(Sockets));
 		Assert.False(Board(1).IsUnlocked());
@@ -181,9 +181,9 @@ public class ProgressionTests
 	// The first room's door (hint on) opens only for its word in order: a letter out of order is
 	// refused, one in another slot leaves the door shut.
 	[Theory]
-	[InlineData("S 835,N 245", true)]
-	[InlineData("N 245,S 835", false)]
-	[InlineData("S 245,N 835", false)]
+	[InlineData("S 245,N 835", true)]
+	[InlineData("N 835,S 245", false)]
+	[InlineData("S 835,N 245", false)]
 	public void DoorOpensOnlyForItsWordInOrder(string moves, bool opens) {
 		GameHarness.Boot();
 		GameHarness.Run("wait 3");

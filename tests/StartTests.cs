@@ -10,8 +10,8 @@ public class StartTests
 	// The first board of World1's first room (W1L1) seen from the room view, focused by a tap.
 	static readonly string[] PlayFirstBoard = {
 		"wait 3", "tap 300 1050", "wait 3",
-		"drag 540 118 540 300 450 800 396 1176 396 1176 396 1176", "wait 2",
-		"drag 684 1176 540 1176 396 1176 396 1176", "wait 3" };
+		"drag 540 118 540 300 630 800 694 919 694 919 694 919", "wait 2",
+		"drag 386 919 540 919 694 919 694 919", "wait 3" };
 
 	[Fact]
 	public void StartLoadsTheSystemsThenTheFirstWorldWithTheCameraAtItsCurrentRoom()
@@ -27,7 +27,7 @@ public class StartTests
 		Assert.Same(WorldInstance.Instance.GetRooms()[0], room);
 		Assert.Equal(room.GetFocusable().transform.position, Camera.main.transform.position);
 		string screen = Player.Screen();
-		Assert.Contains("World/Room1/Plinth(Clone)/Tiles/DefaultTile(Clone)/Text (337, 1093, 21.35) \"C\"", screen);
+		Assert.Contains("World/Room1/Plinth(Clone)/Tiles/DefaultTile(Clone)/Text (239, 1018, 19.92) \"C\"", screen);
 		Assert.Contains("World/Room1/Path/Door/MessageAbove", screen);
 	}
 
@@ -59,7 +59,7 @@ public class StartTests
 		Assert.Equal(6, room.GetBoardData(0).TileData.Count);
 		Assert.Equal(new BoardData(Resources.Load<LevelBlueprint>("Levels/W1L2")).TileData.Count, room.GetBoardData(1).TileData.Count);
 		string screen = Player.Screen();
-		Assert.DoesNotContain("(337, 1093, 21.35) \"C\"", screen);
+		Assert.DoesNotContain("(239, 1018, 19.92) \"C\"", screen);
 		Assert.Contains("World/Room1/Plinth(Clone)/Tiles/DefaultTile(Clone)/Text (290, 1057, 20.63) \"P\"", screen);
 	}
 
@@ -90,7 +90,7 @@ public class StartTests
 	{
 		InitialSceneLoader.BootedWithInitialScene = false;
 		string output = GameHarness.Boot("BoardTest");
-		output += GameHarness.Run("wait 3", "tap 540 1050", "wait 2", "drag 749 1234 610 1234 470 1234 470 1234", "wait 3");
+		output += GameHarness.Run("wait 3", "tap 540 1050", "wait 2", "drag 300 861 460 861 620 861 620 861", "wait 3");
 		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("OnLevelEnter {LevelID=DebugWorld_DebugRoom_BoardTest,WorldIndex=-1,RoomIndex=0,BoardIndex=-1", output);
 		Assert.Contains("[Audio] WORDCOMPLETE", output);

@@ -78,8 +78,11 @@ public static partial class Scenes {
 		get {
 			return Prefab("Plinth", go => {
 				Transform t = go.transform;
+				// The board is seen from its forward side: its tile and socket rows are turned to face
+				// the viewer, so board x runs left to right on the screen.
 				Transform tiles = Go("Tiles", t, 0f, 1f).transform;
 				tiles.localScale = Vector3.one * 0.5f;
+				tiles.localRotation = Quaternion.Euler(0f, 180f, 0f);
 				BoardTilePlacement placement = go.AddComponent<BoardTilePlacement>();
 				Set(placement, "m_tileTransformParent", tiles);
 				BoardTileCreator creator = go.AddComponent<BoardTileCreator>();
@@ -108,7 +111,9 @@ public static partial class Scenes {
 
 				BoardButtonUnlockMechanism unlock = go.AddComponent<BoardButtonUnlockMechanism>();
 				Set(unlock, "m_glyphSocketPrefab", GlyphSocket);
-				Set(unlock, "m_glyphSocketTransform", Go("Sockets", t, 0f, 0.2f, 2.2f).transform);
+				Transform sockets = Go("Sockets", t, 0f, 0.2f, 2.2f).transform;
+				sockets.localRotation = tiles.localRotation;
+				Set(unlock, "m_glyphSocketTransform", sockets);
 				Set(unlock, "m_tilePlacement", placement);
 				Set(unlock, "m_boardLogics", logic);
 				Set(unlock, "m_tileSocketPadding", 0.8f);
