@@ -339,7 +339,7 @@ public class TileController : MonoBehaviour {
 			transform.DOBlendableLocalMoveBy(Vector3.zero, 2f).OnComplete(delegate {
 				BaseInventoryLogics inventoryLogics = Fenlera.Singleton<BaseInventoryLogics>.Instance;
 				//check if tile was accepted
-				if(inventoryLogics && inventoryLogics.m_colorId == tileData.ColorID) {
+				if(inventoryLogics && inventoryLogics.AcceptsTile(tileData)) {
 					inventoryLogics.AddTile(this);
 				}
 				else {

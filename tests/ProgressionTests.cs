@@ -233,7 +233,7 @@ public class ProgressionTests
 
 		GameHarness.Boot(null, GameHarness.DataDir);
 		GameHarness.Run("wait 3", "tap 540 1207", "wait 4");
-		GameHarness.Run(DragTo(At("Inventory/", "S"), "835 1052"), "wait 3", DragTo(At("Inventory/", "N"), "245 1052"), "wait 14", "quit");
+		GameHarness.Run(DragTo(At("Inventory/", "S"), "245 1052"), "wait 3", DragTo(At("Inventory/", "N"), "835 1052"), "wait 14", "quit");
 		Assert.Equal(1, (int)Saved()["m_allWorldData"][0]["m_currentRoom"]);
 
 		GameHarness.Boot(null, GameHarness.DataDir);

@@ -143,6 +143,9 @@ public class TreeStoreTests
 
 		string output = GameHarness.Run("press RewardButton", "wait 2", "press RewardButton", "wait 1");
 		Assert.Equal(tiles + 3, UsableTiles());
+		// The claimed tiles join the tree view's tray they fly to.
+		GameHarness.Run("wait 2");
+		Assert.Equal(3, BaseInventoryLogics.Instance.TileCount());
 		Assert.Contains("press: RewardButton is not interactable", output);
 		Assert.Matches("\"00:3[0-5]\"", Line("RewardText"));
 		Assert.EndsWith("[button, not interactable]", Line("RewardButton"));
@@ -152,6 +155,10 @@ public class TreeStoreTests
 		Assert.Contains("\"CLAIM\"", Line("RewardText"));
 		GameHarness.Run("press RewardButton", "wait 1");
 		Assert.Equal(tiles + 6, UsableTiles());
+
+		// On a board every claimed tile is offered.
+		GameHarness.Run("wait 3", "press BackButton", "wait 3", "tap 801 1052", "wait 3");
+		Assert.Equal(tiles + 6, BaseInventoryLogics.Instance.TileCount());
 	}
 
 	// NEXT_REWARD_HOURS is 0.01 h (36 s): a countdown in minutes and seconds, in hours and minutes above an hour.
