@@ -178,22 +178,25 @@ public class TreeStoreTests
 
 	static string Prices() { return string.Join(",", UnityEngine.Player.Screen().Split('\n').Where(l => l.Contains("/Price ")).Select(l => l.Split('"')[1])); }
 
+	// The prices are the store's price list in the data folder; the tree is opened from a focused board, whose room
+	// stands in front of the tree view.
 	[Fact]
 	public void Job12_StoreListsTheOffersPricesAndAnUnpaidPurchaseGrantsNothing()
 	{
 		GameHarness.Boot();
-		GoogleIAB.SetSkuDetails("box_pack_small", "$0.99", 990000, "USD");
-		GoogleIAB.SetSkuDetails("box_pack_large", "$2.99", 2990000, "USD");
+		File.WriteAllText(Path.Combine(GameHarness.DataDir, "GoogleIAB.json"), "{\"box_pack_small\": {\"price\": \"$0.99\", \"priceAmountMicros\": 990000, \"priceCurrencyCode\": \"USD\"},"
+			+ " \"box_pack_large\": {\"price\": \"$2.99\", \"priceAmountMicros\": 2990000, \"priceCurrencyCode\": \"USD\"}}");
 		string output = GameHarness.Run("wait 8");
 		Assert.Contains("[GoogleIAB] queryInventory box_pack_small, box_pack_large", output);
 		Save.BoxesToOpen = 1;
-		GameHarness.Run("press TreeButton", "wait 1", "press StoreButton", "wait 0.5");
+		GameHarness.Run("tap 801 1052", "wait 2", "press TreeButton", "wait 1", "press StoreButton", "wait 0.5");
 		Assert.Contains("\"3 GIFT BOXES\"", UnityEngine.Player.Screen());
 		Assert.Contains("\"10 GIFT BOXES\"", UnityEngine.Player.Screen());
 		Assert.Equal("$0.99,$2.99", Prices());
 
-		output = GameHarness.Run(Tap(Product("3 GIFT BOXES")), "wait 1");
+		output = GameHarness.Run(Tap(Product("3 GIFT BOXES")), "wait 1", "press PopupCloseButton", "wait 1", Tap(Product("10 GIFT BOXES")), "wait 1");
 		Assert.Contains("[GoogleIAB] purchaseProduct box_pack_small -> Purchase failed", output);
+		Assert.Contains("[GoogleIAB] purchaseProduct box_pack_large -> Purchase failed", output);
 		Assert.Contains("\"COULT NOT COMPLETE PURCHASE\"", Line("PopupText"));
 		Assert.Equal(1, Save.BoxesToOpen);
 		GameHarness.Run("quit");

@@ -8,6 +8,8 @@ using UnityEngine;
 /// </summary>
 public static partial class Scenes {
 	public const int FoliageLayer = 8;
+	// The layer of the tree view's tapped objects: the tree's camera shows it (and the foliage) only.
+	public const int TreeViewLayer = 9;
 
 	static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
 
@@ -236,6 +238,7 @@ public static partial class Scenes {
 			return Prefab("TreeSlot", go => {
 				BonsaiTileSlotController slot = go.AddComponent<BonsaiTileSlotController>();
 				GameObject session = Go("DragSession", go.transform);
+				session.layer = TreeViewLayer;
 				Rigidbody body = session.AddComponent<Rigidbody>();
 				body.isKinematic = true;
 				session.AddComponent<BoxCollider>();
@@ -283,6 +286,7 @@ public static partial class Scenes {
 	static GameObject StoreItem {
 		get {
 			return Prefab("StoreItem", go => {
+				go.layer = TreeViewLayer;
 				go.AddComponent<BoxCollider>().size = new Vector3(6f, 2.5f, 1f);
 				StoreButton button = go.AddComponent<StoreButton>();
 				Set(button, "m_descriptionText", Text("Description", go.transform, 0f, 0.5f));

@@ -1,7 +1,11 @@
 // Stand-in for the Google Play in-app billing plug-in (GoogleIAB calls, GoogleIABManager events a frame later).
+// The store's prices come from GoogleIAB.json in the player's data folder, read when asked:
+// SKU -> {"price": "$0.99", "priceAmountMicros": 990000, "priceCurrencyCode": "USD"}.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using UnityEngine;
 
 public enum GooglePurchaseState { Purchased, Canceled, Refunded }
@@ -59,7 +63,10 @@ public static class GoogleIAB
 			return;
 		}
 		List<GooglePurchase> purchases = s_owned.Values.ToList();
-		List<GoogleSkuInfo> skuInfo = skus.Select(s => s_skuDetails.TryGetValue(s, out GoogleSkuInfo i) ? i
+		string path = Path.Combine(Application.persistentDataPath, "GoogleIAB.json");
+		Dictionary<string, GoogleSkuInfo> listed = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, GoogleSkuInfo>>(File.ReadAllText(path)) : new Dictionary<string, GoogleSkuInfo>();
+		foreach (KeyValuePair<string, GoogleSkuInfo> l in listed) { l.Value.productId = l.Key; l.Value.type = "inapp"; }
+		List<GoogleSkuInfo> skuInfo = skus.Select(s => s_skuDetails.TryGetValue(s, out GoogleSkuInfo i) || listed.TryGetValue(s, out i) ? i
 			: new GoogleSkuInfo { productId = s, type = "inapp", price = "", priceAmountMicros = "", priceCurrencyCode = "" }).ToList();
 		GoogleIABManager.Later(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuInfo));
 	}

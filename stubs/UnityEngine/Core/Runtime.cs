@@ -169,11 +169,17 @@ namespace UnityEngine
 				if (!c.m_started && c.m_onEnabled && !c.m_destroyed) { c.m_started = true; Run(c, FrameMethod(c, 0)); }
 		}
 
+		// As the engine's mouse events: each camera in depth order casts with its culling mask; a later camera's hit wins,
+		// and one that clears the screen (skybox, solid colour) hides the hits of those drawn before it.
 		internal static Collider PointerCollider()
 		{
-			var cam = Camera.main;
-			if (cam == null) return null;
-			return Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out var hit, Mathf.Infinity, cam.cullingMask & Physics.DefaultRaycastLayers) ? hit.collider : null;
+			Collider found = null;
+			foreach (var cam in Camera.s_all.Where(c => !c.m_destroyed && c.enabled && c.m_go.activeInHierarchy && c.targetTexture == null).OrderBy(c => c.depth))
+			{
+				if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out var hit, Mathf.Infinity, cam.cullingMask & Physics.DefaultRaycastLayers)) found = hit.collider;
+				else if (cam.clearFlags == CameraClearFlags.Skybox || cam.clearFlags == CameraClearFlags.SolidColor) found = null;
+			}
+			return found;
 		}
 
 		static void SendAll(GameObject go, string name)
