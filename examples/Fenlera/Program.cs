@@ -152,6 +152,12 @@ public static class FenleraExample {
 		nav.Push(s_views[1]);
 		Player.Command("key Escape");
 		Say("  push Settings, back key: " + Views());
+		nav.Push(s_views[1]); nav.Push(s_views[2]);
+		nav.PopToViewController(s_views[1]);
+		Say("  push Settings, Profile, pop to Settings: " + Views());
+		nav.Pop();
+		Say("  pop with only the root left:");
+		nav.Pop();
 
 		Say("== Alerts (job 20)");
 		var alerts = AlertViewManager.Instance;
