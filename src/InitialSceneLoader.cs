@@ -11,8 +11,8 @@ using Fenlera;
 public class InitialSceneLoader : MonoBehaviour
 {
     // JSON text assets: an object of configuration key to value, and a list of IAPOfferType.
-    private const string c_appConfigurationPath = "Settings/AppConfiguration";
-    private const string c_iapOffersPath = "Settings/IAPOffers";
+    private const string appConfigurationPath = "Settings/AppConfiguration";
+    private const string iapOffersPath = "Settings/IAPOffers";
 
     public static bool BootedWithInitialScene;
 
@@ -44,7 +44,7 @@ public class InitialSceneLoader : MonoBehaviour
     // The board test scene loads the same settings.
     public static void LoadSettings()
     {
-        var configuration = JsonConvert.DeserializeObject<Dictionary<string, string>>(Resources.Load<TextAsset>(c_appConfigurationPath).text);
+        var configuration = JsonConvert.DeserializeObject<Dictionary<string, string>>(Resources.Load<TextAsset>(appConfigurationPath).text);
         var conclusions = new Dictionary<string, EligibilityConclusionString>();
         foreach (var pair in configuration)
         {
@@ -52,6 +52,6 @@ public class InitialSceneLoader : MonoBehaviour
         }
         Singleton<AppConfiguration>.Instance.LoadAppConfiguration(conclusions);
 
-        Singleton<IAPOffers>.Instance.SetUpFromJson(JsonConvert.DeserializeObject<List<IAPOfferType>>(Resources.Load<TextAsset>(c_iapOffersPath).text));
+        Singleton<IAPOffers>.Instance.SetUpFromJson(JsonConvert.DeserializeObject<List<IAPOfferType>>(Resources.Load<TextAsset>(iapOffersPath).text));
     }
 }

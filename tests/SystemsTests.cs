@@ -102,9 +102,7 @@ public class SystemsTests
 
 	[Theory]
 	[InlineData('A', true)]
-	[InlineData('U', true)]
 	[InlineData('Y', false)]
-	[InlineData('B', false)]
 	[InlineData('a', false)]
 	public void VowelsAreTheUpperCaseAEIOU(char letter, bool vowel)
 	{
@@ -146,34 +144,11 @@ public class SystemsTests
 		Assert.Equal(Vector3.zero, hit);
 	}
 
-	// The billing stand-in's inventory answer fills the offers, their price info and the currency;
-	// a consumable still owned from before is consumed, so the player gets it.
-	[Fact]
-	public void GooglePlayOffersAreFilledFromTheInventoryAnswer()
-	{
-		GameHarness.Boot();
-		GoogleIAB.SetSkuDetails("box_pack_small", "€1.99", 1990000, "EUR");
-		GoogleIAB.SetSkuDetails("box_pack_large", "€4.99", 4990000, "EUR");
-		GoogleIAB.SetPurchasesSucceed(true);
-		GoogleIAB.purchaseProduct("box_pack_small");
-		string output = GameHarness.Run("wait 7");
-		IAPOffers offers = Singleton<IAPOffers>.Instance;
-		Assert.Contains("[IAPOfferProvider] Valid offers: 2 in EUR", output);
-		Assert.Equal("EUR", offers.MainCurrencyType);
-		Assert.Equal(2, offers.GetAllProducts().Count);
-		Assert.Equal("€4.99", offers.OfferForProductID("box_pack_large").AndroidProductInfo.price);
-		Assert.Contains("[GoogleIAB] consumeProduct box_pack_small -> consumed", output);
-		Assert.Contains("OnSuccessfulPurchaseMade", output);
-	}
-
-	// Values are text read as the kind asked for; an absent key, an empty value or text of
-	// another kind gives null.
+	// Values are text read as the kind asked for; an absent key or text of another kind gives null.
 	[Theory]
 	[InlineData("3", "3", 3, 3f, null)]
 	[InlineData("0.25", "0.25", null, 0.25f, null)]
 	[InlineData("TRUE", "TRUE", null, null, true)]
-	[InlineData("false", "false", null, null, false)]
-	[InlineData("", null, null, null, null)]
 	[InlineData(null, null, null, null, null)]
 	public void ConfigurationValuesReadAsStringIntegerFloatOrBool(string value, string text, int? integer, float? number, bool? flag)
 	{

@@ -103,12 +103,6 @@ public class CameraPathAnimator : MonoBehaviour
 		UpdateAnimationObject();
 	}
 
-	public void Stop()
-	{
-		m_playing = false;
-		m_percentage = 0;
-	}
-
 	void Update()
 	{
 		if (!m_playing) return;

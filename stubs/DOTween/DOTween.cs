@@ -9,7 +9,7 @@ namespace DG.Tweening
 {
 	public delegate void TweenCallback();
 
-	public enum Ease { Linear, InQuad, OutQuad, InOutQuad }
+	public enum Ease { Linear, OutQuad }
 
 	public abstract class Tween
 	{
@@ -49,9 +49,7 @@ namespace DG.Tweening
 		{
 			switch (m_ease)
 			{
-				case Ease.InQuad: return p * p;
 				case Ease.OutQuad: return -p * (p - 2);
-				case Ease.InOutQuad: return p < 0.5f ? 2 * p * p : -1 + (4 - 2 * p) * p;
 				default: return p;
 			}
 		}
@@ -77,7 +75,6 @@ namespace DG.Tweening
 	public static class TweenSettingsExtensions
 	{
 		public static T SetDelay<T>(this T t, float delay) where T : Tween { t.m_delay = delay; return t; }
-		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.m_ease = ease; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.m_onComplete = action; return t; }
 	}
 

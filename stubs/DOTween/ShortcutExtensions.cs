@@ -67,7 +67,7 @@ namespace DG.Tweening
 			return DOTween.Add(new Tweener(t, duration, () => from = t.localScale, p => {
 				float s = Mathf.Sin(p * swings * Mathf.PI) * (1 - p);
 				t.localScale = from + punch * (s < 0 ? s * elasticity : s);
-			})).SetEase(Ease.Linear);
+			}) { m_ease = Ease.Linear });
 		}
 	}
 }

@@ -4,16 +4,12 @@ using UnityEngine;
 namespace Facebook.Unity
 {
 	public delegate void InitDelegate();
-	public delegate void HideUnityDelegate(bool isUnityShown);
 
 	public static class FB
 	{
-		public static bool IsInitialized { get; private set; }
-
-		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		public static void Init(InitDelegate onInitComplete)
 		{
 			Debug.Log("[Facebook] Init");
-			IsInitialized = true;
 			if (onInitComplete != null) onInitComplete();
 		}
 

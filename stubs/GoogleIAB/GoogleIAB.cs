@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public enum GooglePurchaseState { Purchased, Canceled, Refunded }
+public enum GooglePurchaseState { Purchased }
 
 public class GooglePurchase
 {
@@ -15,7 +15,7 @@ public class GooglePurchase
 
 public class GoogleSkuInfo
 {
-	public string productId, type, title, description, price, priceCurrencyCode, priceAmountMicros;
+	public string productId, type, price, priceCurrencyCode, priceAmountMicros;
 }
 
 public static class GoogleIAB

@@ -12,10 +12,7 @@ namespace Parse
 {
 	public class ParseException : Exception
 	{
-		public enum ErrorCode { OtherCause = -1, ConnectionFailed = 100, ScriptFailed = 141 }
-
-		public ParseException(ErrorCode code, string message, Exception cause = null) : base(message, cause) { Code = code; }
-		public ErrorCode Code { get; private set; }
+		public ParseException(string message, Exception cause = null) : base(message, cause) { }
 	}
 
 	public static class ParseCloud
@@ -29,20 +26,20 @@ namespace Parse
 			try
 			{
 				if (!File.Exists(path))
-					throw new ParseException(ParseException.ErrorCode.ConnectionFailed, "Cannot reach the server: no " + path);
+					throw new ParseException("Cannot reach the server: no " + path);
 				JObject catalogue;
 				using (JsonTextReader reader = new JsonTextReader(new StringReader(File.ReadAllText(path))) { DateParseHandling = DateParseHandling.None })
 					catalogue = JObject.Load(reader);
 				JToken answer;
 				if (!catalogue.TryGetValue(name, out answer))
-					throw new ParseException(ParseException.ErrorCode.ScriptFailed, "Invalid function: \"" + name + "\"");
+					throw new ParseException("Invalid function: \"" + name + "\"");
 				T result = ParseObject.ConvertValue<T>(Decode(answer));
 				Debug.Log("[Parse] CallFunctionAsync " + name + " " + args + " -> " + (answer is JArray ? ((JArray)answer).Count + " items" : answer.ToString(Formatting.None)));
 				return Task.FromResult(result);
 			}
 			catch (Exception e)
 			{
-				ParseException pe = e as ParseException ?? new ParseException(ParseException.ErrorCode.OtherCause, e.Message, e);
+				ParseException pe = e as ParseException ?? new ParseException(e.Message, e);
 				Debug.Log("[Parse] CallFunctionAsync " + name + " " + args + " failed: " + pe.Message);
 				return Task.FromException<T>(pe);
 			}

@@ -38,8 +38,6 @@ namespace Parse
 
 		public bool ContainsKey(string key) { return m_fields.ContainsKey(key); }
 
-		public T Get<T>(string key) { return ConvertValue<T>(m_fields[key]); }
-
 		public static void RegisterSubclass<T>() where T : ParseObject, new()
 		{
 			s_subclasses[new T().ClassName] = typeof(T);

@@ -145,11 +145,6 @@ namespace UnityEngine
 			return s;
 		}
 
-		public void Stop()
-		{
-			m_queue.Clear();
-			m_current = null;
-		}
 	}
 
 	// Non-engine form of an animator controller: an initial state and transitions
@@ -187,8 +182,6 @@ namespace UnityEngine
 		[SerializeField] RuntimeAnimatorController m_controller;
 		string m_current;
 
-		public float speed = 1f;
-
 		public RuntimeAnimatorController runtimeAnimatorController
 		{
 			get { return m_controller; }
@@ -209,8 +202,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { Set(name, value); }
 		public float GetFloat(string name) { return Get<float>(name); }
 		public void SetFloat(string name, float value) { Set(name, value); }
-		public int GetInteger(string name) { return Get<int>(name); }
-		public void SetInteger(string name, int value) { Set(name, value); }
 		public void SetTrigger(string name) { m_triggers.Add(name); Evaluate(name); }
 		public void ResetTrigger(string name) { m_triggers.Remove(name); }
 
@@ -266,7 +257,6 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		bool m_playing;
-		[SerializeField] bool m_emissionEnabled = true;
 		[SerializeField] MinMaxCurve m_rate = 10f;
 
 		public float startLifetime = 5f;
@@ -281,9 +271,7 @@ namespace UnityEngine
 		public struct EmissionModule
 		{
 			internal ParticleSystem m_system;
-			public bool enabled { get { return m_system.m_emissionEnabled; } set { m_system.m_emissionEnabled = value; } }
 			public MinMaxCurve rate { get { return m_system.m_rate; } set { m_system.m_rate = value; } }
-			public MinMaxCurve rateOverTime { get { return m_system.m_rate; } set { m_system.m_rate = value; } }
 		}
 
 		public EmissionModule emission { get { return new EmissionModule { m_system = this }; } }

@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine: renderers, materials, meshes, textures and text meshes as blank art placeholders (nothing is drawn).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Shadowmap, RGB565, ARGB4444, ARGB1555, Default, ARGB2101010, DefaultHDR, ARGB64, ARGBFloat, RGFloat, RGHalf, RFloat, RHalf, R8 }
+	public enum FilterMode { Bilinear }
+	public enum TextureWrapMode { Clamp }
+	public enum RenderTextureFormat { ARGB32 }
 
 	public class Shader : Object
 	{
@@ -53,26 +52,18 @@ namespace UnityEngine
 		}
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Texture mainTexture { get { return Get<Texture>(Shader.PropertyToID("_MainTex")); } set { SetTexture("_MainTex", value); } }
 
 		T Get<T>(int id) { object v; return m_properties.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
 
-		public bool HasProperty(string name) { return HasProperty(Shader.PropertyToID(name)); }
-		public bool HasProperty(int id) { return m_properties.ContainsKey(id); }
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 		public void SetColor(int id, Color value) { m_properties[id] = value; }
 		public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
 		public Color GetColor(int id) { return Get<Color>(id); }
 		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
 		public void SetFloat(int id, float value) { m_properties[id] = value; }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-		public float GetFloat(int id) { return Get<float>(id); }
 		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
 		public void SetTexture(int id, Texture value) { m_properties[id] = value; }
-		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-		public Texture GetTexture(int id) { return Get<Texture>(id); }
-		public void SetVector(string name, Vector4 value) { m_properties[Shader.PropertyToID(name)] = value; }
-		public Vector4 GetVector(string name) { return Get<Vector4>(Shader.PropertyToID(name)); }
 	}
 
 	public class Renderer : Component
@@ -82,7 +73,6 @@ namespace UnityEngine
 		readonly HashSet<Material> m_instances = new HashSet<Material>();
 
 		public bool enabled = true;
-		public int sortingOrder;
 
 		// A renderer starts with one slot holding the engine's shared default material.
 		Material[] Slots
@@ -111,23 +101,13 @@ namespace UnityEngine
 			return m;
 		}
 
-		public Material sharedMaterial
-		{
-			get { return Slots.Length > 0 ? Slots[0] : null; }
-			set { if (Slots.Length == 0) m_materials = new Material[1]; m_materials[0] = value; }
-		}
-
 		public Material[] sharedMaterials
 		{
 			get { return (Material[])Slots.Clone(); }
 			set { m_materials = (Material[])value.Clone(); }
 		}
 
-		public Material material
-		{
-			get { return Slots.Length > 0 ? Instance(0) : null; }
-			set { sharedMaterial = value; if (value != null) m_instances.Add(value); }
-		}
+		public Material material { get { return Slots.Length > 0 ? Instance(0) : null; } }
 
 		public Material[] materials
 		{
@@ -137,7 +117,6 @@ namespace UnityEngine
 					Instance(i);
 				return (Material[])m_materials.Clone();
 			}
-			set { sharedMaterials = value; foreach (Material m in value) if (m != null) m_instances.Add(m); }
 		}
 	}
 
@@ -147,7 +126,6 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite;
 		public Color color = Color.white;
 	}
 
@@ -164,17 +142,7 @@ namespace UnityEngine
 		public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = (Vector2[])value.Clone(); } }
 		public Color[] colors { get { return (Color[])m_colors.Clone(); } set { m_colors = (Color[])value.Clone(); } }
 		public int[] triangles { get { return (int[])m_triangles.Clone(); } set { m_triangles = (int[])value.Clone(); } }
-		public int vertexCount { get { return m_vertices.Length; } }
 		public Bounds bounds { get; set; }
-
-		public void Clear()
-		{
-			m_vertices = new Vector3[0];
-			m_normals = new Vector3[0];
-			m_uv = new Vector2[0];
-			m_colors = new Color[0];
-			m_triangles = new int[0];
-		}
 
 		public void MarkDynamic() { }
 		public void Optimize() { }
@@ -248,55 +216,33 @@ namespace UnityEngine
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public FilterMode filterMode { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
-	}
-
-	public class Texture2D : Texture
-	{
-		public Texture2D(int width, int height)
-		{
-			this.width = width;
-			this.height = height;
-		}
 	}
 
 	public class RenderTexture : Texture
 	{
-		bool m_created;
-
-		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
 		public bool generateMips { get; set; }
 
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.Default)
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
-			this.format = format;
 		}
 
-		public bool Create() { return m_created = true; }
-		public bool IsCreated() { return m_created; }
-		public void Release() { m_created = false; }
+		public bool Create() { return true; }
 		public void DiscardContents() { }
 	}
 
 	public static class Graphics
 	{
-		public static void Blit(Texture source, RenderTexture dest) { }
-		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
+		public static void Blit(Texture source, RenderTexture dest, Material mat) { }
 	}
-
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
 	public class TextMesh : Component
 	{
 		public string text = "";
 		public Color color = Color.white;
 		public int fontSize;
-		public float characterSize = 1f;
-		public TextAnchor anchor;
 	}
 }

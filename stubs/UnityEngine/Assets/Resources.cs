@@ -12,10 +12,6 @@ namespace UnityEngine
 {
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-
-		public static ScriptableObject CreateInstance(Type type) { return Create(type, null); }
-
 		// Fields are filled before Awake and OnEnable run, as when the engine loads an asset.
 		internal static ScriptableObject Create(Type type, Action<ScriptableObject> fill)
 		{
@@ -40,7 +36,6 @@ namespace UnityEngine
 	{
 		byte[] m_bytes;
 
-		public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text)) { }
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 
 		public byte[] bytes { get { return (byte[])m_bytes.Clone(); } }
@@ -128,16 +123,12 @@ namespace UnityEngine
 		}
 
 		public Object LoadAsset(string name) { return Load(name, typeof(Object)); }
-		public Object LoadAsset(string name, Type type) { return Load(name, type); }
 		public T LoadAsset<T>(string name) where T : Object { return Load(name, typeof(T)) as T; }
 
 		public Object[] LoadAllAssets(Type type)
 		{
 			return GetAllAssetNames().Select(n => Load(n, type)).Where(a => a != null).ToArray();
 		}
-
-		public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-		public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
 
 		public void Unload(bool unloadAllLoadedObjects)
 		{

@@ -18,17 +18,12 @@ namespace UnityEngine
 		volatile bool m_done;
 		byte[] m_bytes = new byte[0];
 
-		public string url { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
 		public byte[] bytes { get { return m_bytes; } }
-		public string text { get { return new StreamReader(new MemoryStream(m_bytes), System.Text.Encoding.UTF8, true).ReadToEnd(); } }
 		public override bool keepWaiting { get { return !m_done; } }
 
 		public WWW(string url)
 		{
-			this.url = url;
 			Uri uri;
 			if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
 				Finish(null, "Invalid URL: " + url);
@@ -87,14 +82,7 @@ namespace UnityEngine
 		static void Set(string key, JToken value) { Prefs[key] = value; Save(); }
 
 		public static int GetInt(string key, int defaultValue = 0) { JToken v = Get(key, JTokenType.Integer); return v != null ? (int)v : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { JToken v = Get(key, JTokenType.Float); return v != null ? (float)v : defaultValue; }
-		public static string GetString(string key, string defaultValue = "") { JToken v = Get(key, JTokenType.String); return v != null ? (string)v : defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, new JValue(value)); }
-		public static void SetFloat(string key, float value) { Set(key, new JValue((double)value)); }
-		public static void SetString(string key, string value) { Set(key, new JValue(value)); }
-		public static bool HasKey(string key) { return Prefs[key] != null; }
-		public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
-		public static void DeleteAll() { Prefs.RemoveAll(); Save(); }
 
 		public static void Save()
 		{
@@ -107,14 +95,8 @@ namespace UnityEngine
 	// The device: a mid-range Android phone.
 	public static class SystemInfo
 	{
-		public static string deviceModel { get { return "Generic Android Phone"; } }
-		public static string deviceName { get { return "Android"; } }
 		public static string deviceUniqueIdentifier { get { return "9f3c2a7e41b85d06"; } }
 		public static string graphicsDeviceName { get { return "Mali-G72"; } }
-		public static int graphicsMemorySize { get { return 1024; } }
-		public static string operatingSystem { get { return "Android OS 9 / API-28"; } }
-		public static int processorCount { get { return 8; } }
-		public static int systemMemorySize { get { return 3840; } }
 	}
 
 	public class AndroidJavaObject : IDisposable
@@ -140,12 +122,9 @@ namespace UnityEngine
 			return typeof(T) == typeof(string) ? (T)(object)"" : default(T);
 		}
 
-		public void Call(string methodName, params object[] args) { Print(m_className + "." + methodName, args); }
-		public T Call<T>(string methodName, params object[] args) { Print(m_className + "." + methodName, args); return Result<T>(m_className + "." + methodName + "()"); }
 		public void CallStatic(string methodName, params object[] args) { Print(m_className + "." + methodName, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { Print(m_className + "." + methodName, args); return Result<T>(m_className + "." + methodName + "()"); }
 		public T GetStatic<T>(string fieldName) { Console.WriteLine("[AndroidJava] get " + m_className + "." + fieldName); return Result<T>(m_className + "." + fieldName); }
-		public T Get<T>(string fieldName) { Console.WriteLine("[AndroidJava] get " + m_className + "." + fieldName); return Result<T>(m_className + "." + fieldName); }
 		public void Dispose() { }
 		public override string ToString() { return m_className; }
 	}
@@ -158,7 +137,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+	public enum AnalyticsResult { Ok }
 
 	public static class Analytics
 	{

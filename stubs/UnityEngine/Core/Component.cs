@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: Component, Behaviour, MonoBehaviour (coroutines, Invoke).
 using System;
 using System.Collections;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -13,20 +12,13 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_go; } }
 		public Transform transform { get { return m_go.transform; } }
 		public override string name { get { return m_go.name; } set { m_go.name = value; } }
-		public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
 		public bool CompareTag(string t) { return m_go.tag == t; }
 
-		public Component GetComponent(Type type) { return m_go.GetComponent(type); }
 		public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-		public Component[] GetComponents(Type type) { return m_go.GetComponents(type); }
 		public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) { return m_go.GetComponentInChildren(type, includeInactive); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_go.GetComponentInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_go.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_go.GetComponentsInChildren<T>(includeInactive); }
-		public Component GetComponentInParent(Type type) { return m_go.GetComponentInParent(type); }
 		public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName) { m_go.SendMessage(methodName); }
 		public void SendMessage(string methodName, SendMessageOptions options) { m_go.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value) { m_go.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_go.SendMessage(methodName, value, options); }
@@ -40,21 +32,13 @@ namespace UnityEngine
 			get { return m_enabled; }
 			set { if (m_enabled != value) { m_enabled = value; Runtime.RefreshComponent(this); } }
 		}
-		public bool isActiveAndEnabled { get { return m_enabled && m_go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal int m_coroutines;
 
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			var routine = Runtime.Invoke(this, Runtime.Find(GetType(), methodName, value != null), value) as IEnumerator;
-			return routine == null ? null : Coroutines.Start(this, routine, methodName);
-		}
 		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
 		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.m_root == routine); }
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.m_method == methodName); }
@@ -62,9 +46,6 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { Coroutines.s_invokes.Add(new Coroutines.Invocation { owner = this, method = methodName, due = Time.time + time, rate = -1 }); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Coroutines.s_invokes.Add(new Coroutines.Invocation { owner = this, method = methodName, due = Time.time + time, rate = repeatRate }); }
-		public void CancelInvoke() { Coroutines.s_invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { Coroutines.s_invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking() { return Coroutines.s_invokes.Any(i => i.owner == this); }
-		public bool IsInvoking(string methodName) { return Coroutines.s_invokes.Any(i => i.owner == this && i.method == methodName); }
 	}
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
 	{
 		internal bool m_done;
 		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0.9f; } }
 	}
 
 	public sealed class Coroutine : YieldInstruction

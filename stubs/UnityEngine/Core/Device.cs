@@ -8,16 +8,13 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal const float Step = 1f / 30f;
-		static double s_time, s_unscaled;
+		static double s_time;
 		public static float time { get { return (float)s_time; } }
-		public static float deltaTime { get { return Step * timeScale; } }
-		public static float unscaledDeltaTime { get { return Step; } }
+		public static float deltaTime { get { return Step; } }
 		public static float fixedDeltaTime { get; set; } = Step;
-		public static float timeScale { get; set; } = 1f;
-		public static float realtimeSinceStartup { get { return (float)s_unscaled; } }
 		public static int frameCount { get; private set; }
-		internal static void Advance() { s_time += deltaTime; s_unscaled += Step; frameCount++; }
-		internal static void Reset() { s_time = s_unscaled = 0; frameCount = 0; timeScale = 1f; fixedDeltaTime = Step; }
+		internal static void Advance() { s_time += deltaTime; frameCount++; }
+		internal static void Reset() { s_time = 0; frameCount = 0; fixedDeltaTime = Step; }
 	}
 
 	public enum KeyCode
@@ -51,37 +48,27 @@ namespace UnityEngine
 	{
 		public static int width { get { return 1080; } }
 		public static int height { get { return 1920; } }
-		public static float dpi { get { return 420f; } }
 	}
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-		WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+		OSXWebPlayer = 3, WindowsWebPlayer = 5, IPhonePlayer = 8, Android = 11, WebGLPlayer = 17
 	}
 
 	public static class Application
 	{
 		internal static bool s_quit;
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static string persistentDataPath { get; internal set; } = "";
 		public static string version { get { return "1.0"; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static void Quit() { s_quit = true; }
-		public static void OpenURL(string url) { Console.WriteLine("Application.OpenURL: " + url); }
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(Text(message)); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + Text(message)); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + Text(message)); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 		public static void LogException(Exception exception)
 		{
 			var m = new System.Diagnostics.StackTrace(exception).GetFrames().FirstOrDefault()?.GetMethod();

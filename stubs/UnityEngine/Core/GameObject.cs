@@ -25,11 +25,9 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_transform; } }
-		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 		public bool isStatic { get; set; }
-		public bool CompareTag(string t) { return tag == t; }
 		public bool activeSelf { get { return m_active; } }
 		public bool activeInHierarchy { get { return !m_destroyed && ActiveChain && !transform.root.gameObject.m_prefab; } }
 		internal bool ActiveChain
@@ -71,8 +69,7 @@ namespace UnityEngine
 				return rt;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
+				if (!rc.m_Type0.IsAbstract && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			var c = AddRaw(type);
 			Runtime.RefreshComponent(c);
 			return c;
@@ -81,7 +78,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return m_components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c)); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component[] GetComponents(Type type) { return Typed<Component>(m_components, type); }
 		public T[] GetComponents<T>() { return Typed<T>(m_components, typeof(T)); }
 
 		internal IEnumerable<GameObject> Subtree(bool includeInactive)
@@ -91,9 +87,7 @@ namespace UnityEngine
 			foreach (var child in transform.m_children.ToArray())
 				foreach (var go in child.m_go.Subtree(includeInactive)) yield return go;
 		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Typed<Component>(Subtree(includeInactive).SelectMany(g => g.m_components), type); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Typed<T>(Subtree(includeInactive).SelectMany(g => g.m_components), typeof(T)); }
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) { return GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public Component GetComponentInParent(Type type)
 		{
@@ -114,7 +108,6 @@ namespace UnityEngine
 			return result as T[] ?? found.Cast<T>().ToArray();
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { Send(methodName, false, null, options); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value != null, value, options); }

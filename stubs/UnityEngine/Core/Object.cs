@@ -12,7 +12,6 @@ namespace UnityEngine
 		string m_name = "";
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
-		public int GetInstanceID() { return m_id; }
 		internal Object ShallowClone() { var o = (Object)MemberwiseClone(); o.m_id = ++s_nextId; return o; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object o) { return o is Object obj ? this == obj : o == null && m_destroyed; }

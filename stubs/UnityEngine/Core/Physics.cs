@@ -126,11 +126,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
-		public float mass { get; set; } = 1f;
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
-		public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime / mass; }
 	}
 
 	public struct JointDrive
@@ -143,7 +138,6 @@ namespace UnityEngine
 	public class Joint : Component
 	{
 		public Rigidbody connectedBody { get; set; }
-		public Vector3 anchor { get; set; }
 		public Vector3 connectedAnchor { get; set; }
 	}
 	public class FixedJoint : Joint { }
@@ -156,6 +150,5 @@ namespace UnityEngine
 	public class ConstantForce : Behaviour
 	{
 		public Vector3 force { get; set; }
-		public Vector3 torque { get; set; }
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
 	}
 
 	public static class SceneManager
@@ -48,7 +47,7 @@ namespace UnityEngine.SceneManagement
 		{
 			foreach (var go in Runtime.s_objects.ToArray())
 				if (!go.m_destroyed && go.transform.m_parent == null && !go.m_prefab && !go.m_dontDestroy) Runtime.DestroyNow(go);
-			s_active = new Scene { name = name, buildIndex = s_buildOrder.IndexOf(name) };
+			s_active = new Scene { name = name };
 			try { s_setups[name](); }
 			catch (Exception e) { Debug.LogException(e); }
 		}

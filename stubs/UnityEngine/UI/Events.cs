@@ -12,8 +12,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> m_listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { m_listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
-		public void RemoveAllListeners() { m_listeners.Clear(); }
 
 		public void Invoke()
 		{
@@ -27,7 +25,6 @@ namespace UnityEngine.EventSystems
 {
 	public interface IEventSystemHandler { }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
 	public class UIBehaviour : MonoBehaviour { }
@@ -41,10 +38,6 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
 }

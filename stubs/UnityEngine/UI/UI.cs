@@ -5,10 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public class Canvas : Behaviour
-	{
-		public int sortingOrder;
-	}
+	public class Canvas : Behaviour { }
 
 	public class CanvasRenderer : Component { }
 
@@ -17,7 +14,6 @@ namespace UnityEngine
 		public float alpha = 1f;
 		public bool interactable = true;
 		public bool blocksRaycasts = true;
-		public bool ignoreParentGroups;
 	}
 }
 
@@ -34,7 +30,6 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
 	public class Image : MaskableGraphic
@@ -43,10 +38,7 @@ namespace UnityEngine.UI
 		public float fillAmount = 1f;
 	}
 
-	public class RawImage : MaskableGraphic
-	{
-		public Texture texture;
-	}
+	public class RawImage : MaskableGraphic { }
 
 	public class Selectable : UIBehaviour
 	{
@@ -58,22 +50,6 @@ namespace UnityEngine.UI
 		{
 			get { if (targetGraphic == null) targetGraphic = GetComponent<Graphic>(); return targetGraphic as Image; }
 			set { targetGraphic = value; }
-		}
-
-		// As the engine: also off when an enclosing CanvasGroup is not interactable.
-		public bool IsInteractable()
-		{
-			if (!interactable)
-				return false;
-			for (Transform t = transform; t != null; t = t.parent)
-				foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-				{
-					if (group.enabled && !group.interactable)
-						return false;
-					if (group.enabled && group.ignoreParentGroups)
-						return true;
-				}
-			return true;
 		}
 	}
 
@@ -88,11 +64,7 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour
 	{
 		public RectTransform content;
-		public bool horizontal = true;
-		public bool vertical = true;
 		public Vector2 velocity;
 		public Vector2 normalizedPosition;
-		public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition = new Vector2(value, normalizedPosition.y); } }
-		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition = new Vector2(normalizedPosition.x, value); } }
 	}
 }
