@@ -8,7 +8,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 
-public enum GooglePurchaseState { Purchased, Canceled, Refunded }
+public enum GooglePurchaseState { Purchased }
 
 public class GooglePurchase
 {
@@ -19,7 +19,7 @@ public class GooglePurchase
 
 public class GoogleSkuInfo
 {
-	public string productId, type, title, description, price, priceCurrencyCode, priceAmountMicros;
+	public string productId, type, price, priceCurrencyCode, priceAmountMicros;
 }
 
 public static class GoogleIAB
