@@ -26,14 +26,15 @@ public class AssetArbitrator : Fenlera.Singleton<AssetArbitrator>
     private void LoadFromNewData()
     {
         // Each refresh rebuilds the downloaded-pack list from scratch, so removed packs disappear.
+        bool hadPacks = m_assetGroupsAdditional.Count > 0;
         m_assetGroupsAdditional.Clear();
 
         var groups = Fenlera.Singleton<AssetVersionCatalogue>.Instance.LoadAllFromAssetBundles<AssetGroup>();
         DebugLog.Log("[AssetArbitrator] Update - with: " + groups.Count + " new packs!");
-        if (groups.Count > 0)
+        if (groups.Count > 0 || hadPacks)
         {
             // Bumping the version invalidates every cached AssetReference lookup; it is bumped
-            // only when at least one pack loads.
+            // whenever a pack loads or earlier packs were removed.
             m_currentVersion++;
             foreach (AssetGroup assetGroup in groups)
             {

@@ -486,6 +486,7 @@ public class AssetVersionCatalogue : Fenlera.Singleton<AssetVersionCatalogue>, L
             {
                 da.Status = "ERROR! - Could not download Asset";
             }
+            downloader.Dispose();
 
             if (m_toDownload.Contains(da))
             {
@@ -704,8 +705,8 @@ public class AssetVersionCatalogue : Fenlera.Singleton<AssetVersionCatalogue>, L
 
             if (callback != null)
             {
-                // A registered added-callback can veto the load. Returning false deletes the file
-                // and drops the entry, even though any asset bundle stays in m_loadedAssetBundles.
+                // A registered added-callback can veto the load. Returning false deletes the file,
+                // drops the entry and unloads its asset bundle.
                 didLoad = callback(da);
             }
 
@@ -716,6 +717,11 @@ public class AssetVersionCatalogue : Fenlera.Singleton<AssetVersionCatalogue>, L
                 // we failed to load for some reason, free up space.
                 FileSystem.Provider.Delete(da.GetPath(), FileSystem.FileType.FileCacheHighImportance);
                 m_cachedAssets.Remove(da);
+                if (assetBundle != null)
+                {
+                    assetBundle.Unload(false);
+                    m_loadedAssetBundles.Remove(da.FileIdentifier);
+                }
             }
 
             if (OnAnyNewData != null && callNewData)

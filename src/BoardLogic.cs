@@ -462,6 +462,7 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
                 if (tile.tileData.Value < 0)
                 {
                     m_tilePlacement.RemoveTile(tile);
+                    tilesToDestroy.Add(tile);
                     tile.DoRemoveAnimation();
                 }
             }
@@ -687,9 +688,10 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
         }
 
         lastIteration = iteration >= 5;
-        if (Fenlera.Singleton<BaseInventoryLogics>.Instance.GetAllTiles().Count > tileIndex)
+        // Board-only iterations need no inventory tile.
+        if (Fenlera.Singleton<BaseInventoryLogics>.Instance.GetAllTiles().Count > tileIndex || iteration % 2 == 0)
         {
-            TileController tile = Fenlera.Singleton<BaseInventoryLogics>.Instance.GetAllTiles()[tileIndex];
+            TileController tile = iteration % 2 == 0 ? null : Fenlera.Singleton<BaseInventoryLogics>.Instance.GetAllTiles()[tileIndex];
 
             switch (iteration)
             {

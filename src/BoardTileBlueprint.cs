@@ -13,7 +13,7 @@ public class BoardTileBlueprint
     {
         m_tileType = tileType;
         m_character = character;
-        m_prefilled = character != null;
+        m_prefilled = character != null && character != "-";
     }
 
     public TileType GetTileType()

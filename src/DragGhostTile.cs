@@ -44,6 +44,7 @@ public class DragGhostTile : MonoBehaviour {
 	public void ShowGhostTile() {
 		this.gameObject.SetActive(true);
 		playing = true;
+		StopAllCoroutines ();
 		StartCoroutine (LoopGhostTile ());
 	}
 
@@ -72,7 +73,7 @@ public class DragGhostTile : MonoBehaviour {
 			}
 		}
 		// HideGhostTile only clears the flag, and the loop ends after the pass in progress. A new
-		// ShowGhostTile made before then starts a second loop.
+		// ShowGhostTile made before then stops this loop and starts its own.
 		this.gameObject.SetActive(false);
 	}
 

@@ -106,7 +106,7 @@ public class LevelBlueprint : ScriptableObject
 			writer.Write(glyph.y);
 		}
 
-		byte[] buffer = stream.GetBuffer();
+		byte[] buffer = stream.ToArray();
 
 		StringBuilder toReturn = new StringBuilder();
 

@@ -271,7 +271,8 @@ public class LoadedBoard : Focusable {
             yield return null;
         }
 
-        if(sequence != null) {
+        // A board left or unlocked during the search gets no hint.
+        if(sequence != null && m_playing) {
             // If several tiles in the sequence are off the board, the last one found is used for
             // the drag hint.
             foreach(TileController tile in sequence) {

@@ -31,14 +31,14 @@ public class PhysicsSpringDragController : ThresholdDragController
     public void EnablePhysics()
     {
         // A joint is only made when the parent carries a Rigidbody; otherwise the body stays as it
-        // was and the rotation to return to is not recorded.
+        // was. The rotation to return to is recorded either way.
         Rigidbody joitedRigidBody = m_rigidBody.transform.parent.GetComponent<Rigidbody>();
+        m_attachedRotation = m_rigidBody.transform.localRotation;
         if (joitedRigidBody != null)
         {
             m_joint = m_rigidBody.gameObject.AddComponent<FixedJoint>();
             m_joint.connectedBody = joitedRigidBody;
             m_rigidBody.isKinematic = false;
-            m_attachedRotation = m_rigidBody.transform.localRotation;
         }
     }
 

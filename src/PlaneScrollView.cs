@@ -294,7 +294,8 @@ public class PlaneScrollView : MonoBehaviour
 
     touchDownPosition = localPoint;
     prevPosition = localPoint;
-
+    // Samples of an earlier drag must not enter this drag's throw velocity.
+    System.Array.Clear(movingAverageDeltaTimes, 0, movingAverageCount);
 
     // A new press halts any coasting at once; dragging starts only once the threshold is crossed.
     isDragging = false;
@@ -478,14 +479,14 @@ public class PlaneScrollView : MonoBehaviour
 
   private Vector3 GetMovingAverageVelocity()
   {
-    // Averages backward from movingAverageIndex over at most movingAverageCount samples; entries
+    // Averages backward from the newest sample over at most movingAverageCount samples; entries
     // with zero time still count toward avgWeight, which lowers the result.
     int avgCount = Mathf.Min(movingAverageIterations, movingAverageCount);
     float avgWeight = 1f / avgCount;
     Vector3 velocity = new Vector3(0, 0, 0);
     for (int i = 0; i < avgCount; i++)
     {
-      int idx = movingAverageIndex - i;
+      int idx = movingAverageIndex - 1 - i;
       idx = (idx + movingAverageCount) % movingAverageCount; // positive modulo
       if (movingAverageDeltaTimes[idx] > 0)
       {

@@ -56,8 +56,10 @@ public class SequenceHighlightController : MonoBehaviour {
             Singleton<HintHand>.Instance.Show(m_tilePlacement.GetTileTransformParent(), targetPosition);
             yield return new WaitForSeconds(0.8f);
 
-            for(int i=0;i<sequence.Count && playing;i++) {
-                var tile = sequence [i];
+            // The pass keeps its own list, so a sequence swapped in meanwhile starts with the next pass.
+            List<TileController> passTiles = sequence;
+            for(int i=0;i<passTiles.Count && playing;i++) {
+                var tile = passTiles [i];
                 tile.SetHovering (tile.transform.localPosition);                
                 yield return MoveGhostModelToTile(tile, this.offsetDuration);
             }
@@ -67,8 +69,8 @@ public class SequenceHighlightController : MonoBehaviour {
             Singleton<HintHand>.Instance.Hide();
             // Unhovers every tile, not just those reached, so a pass cut short by Hide leaves none
             // hovering.
-            for(int i=0;i<sequence.Count;i++) {
-                var tile = sequence [i];
+            for(int i=0;i<passTiles.Count;i++) {
+                var tile = passTiles [i];
                 tile.SetNotHovering ();                
             }
             yield return new WaitForSeconds(this.pauseTime);

@@ -19,13 +19,14 @@ public class TextMeshAnimatableAlpha : MonoBehaviour
     {
         // Comes from the same GameObject; RequireComponent here only guarantees a MeshRenderer.
         m_textMesh = GetComponent<TextMesh>();
+        m_prevAlpha = m_textMesh.color.a;
 	}
 
     // Update is called once per frame
     void Update()
     {
-        // Writes the colour only when the animated value changes; m_prevAlpha starts at 0, so an
-        // initial alpha of 0 is never written.
+        // Writes the colour only when the animated value differs from the alpha last written;
+        // m_prevAlpha starts at the text's own alpha.
         if (m_prevAlpha != Alpha)
         {
             var color = m_textMesh.color;

@@ -118,8 +118,8 @@ public class ThresholdDragController : BaseDragController
             draggableTransform.localRotation = Quaternion.Slerp(fromRotation, touchDownRotation, resetRotationCurve.Evaluate(t));
             yield return null;
         }
-        // Snaps to identity at the end, not to touchDownRotation, so any starting tilt is removed.
-        draggableTransform.localRotation = Quaternion.identity;
+        // Ends exactly on the touch-down rotation that the ease ran to.
+        draggableTransform.localRotation = touchDownRotation;
         yield break;
     }
 }

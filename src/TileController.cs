@@ -114,7 +114,7 @@ public class TileController : MonoBehaviour {
 		this.fogAlpha = fogAlpha;
 		// A selected tile keeps its highlight; the fog colour is applied once it is unselected.
 		if(!animator.GetBool("selected")) {
-			AnimateToColor(boardColor, .3f);
+			AnimateToColor(boardColor, duration);
 		}
 	}
 
@@ -248,7 +248,7 @@ public class TileController : MonoBehaviour {
 			colorTween2 = meshRenderer.materials[1].DOColor(Color.Lerp(color.frontColor, fogColor, fogAlpha), duration);
 		}
 		if(textMeshRenderer != null) {
-			textMeshRenderer.material.DOColor(Color.Lerp(Color.black, fogColor, fogAlpha), duration);
+			colorTween3 = textMeshRenderer.material.DOColor(Color.Lerp(Color.black, fogColor, fogAlpha), duration);
 		}
 	}
 
@@ -270,7 +270,7 @@ public class TileController : MonoBehaviour {
 			colorTween2 = meshRenderer.materials[1].DOColor(color2, duration);
 		}
 		if(textMeshRenderer != null) {
-			textMeshRenderer.material.DOColor(Color.black, duration);
+			colorTween3 = textMeshRenderer.material.DOColor(Color.black, duration);
 		}
 	}
 
@@ -372,7 +372,7 @@ public class TileController : MonoBehaviour {
 			colorTween2 = meshRenderer.materials[1].DOColor(Color.white, duration);
 		}
 		if(textMeshRenderer != null) {
-			textMeshRenderer.material.DOColor(Color.white, duration);
+			colorTween3 = textMeshRenderer.material.DOColor(Color.white, duration);
 		}
 	}
 	public void AnimateInFromChest() {

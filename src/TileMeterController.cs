@@ -63,13 +63,13 @@ public class TileMeterController : BaseBoardMechanic {
 			() => {
 				// Refill as many times as required
 				if (m_points >= maxPoints) {
-                    Singleton<TileGiftManager>.Instance.RewardTiles(1, m_boardLoader.GetBoardData().ColorID);
-					m_points -= maxPoints;
+                    Singleton<TileGiftManager>.Instance.RewardTiles(m_points / maxPoints, m_boardLoader.GetBoardData().ColorID);
+					m_points %= maxPoints;
 
                     Singleton<SaveDataManager>.Instance.GetSaveData().BonsaiWaterDrops = m_points;
 
-					// Animate to zero and start over
-					DOTween.To(() => barAlpha, x => barAlpha = x, 0, 0.5f);
+					// Animate down to what is left and start over
+					DOTween.To(() => barAlpha, x => barAlpha = x, (float)m_points / (float)maxPoints, 0.5f);
 				}
 			}
 		);
@@ -139,13 +139,13 @@ public class TileMeterController : BaseBoardMechanic {
             () => {
                 // Refill as many times as required
                 if (m_points >= maxPoints) {
-                    Singleton<TileGiftManager>.Instance.RewardTiles(1, m_boardLoader.GetBoardData().ColorID);
-                    m_points -= maxPoints;
+                    Singleton<TileGiftManager>.Instance.RewardTiles(m_points / maxPoints, m_boardLoader.GetBoardData().ColorID);
+                    m_points %= maxPoints;
 
                     Singleton<SaveDataManager>.Instance.GetSaveData().BonsaiWaterDrops = m_points;
 
-                    // Animate to zero and start over
-                    DOTween.To(() => barAlpha, x => barAlpha = x, 0, 0.5f);
+                    // Animate down to what is left and start over
+                    DOTween.To(() => barAlpha, x => barAlpha = x, (float)m_points / (float)maxPoints, 0.5f);
                 }
             }
         );

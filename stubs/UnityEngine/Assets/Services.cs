@@ -12,7 +12,7 @@ using Newtonsoft.Json.Linq;
 namespace UnityEngine
 {
 	// Serves file:// and http://localhost addresses; anything else is refused, so nothing leaves the machine.
-	public class WWW : CustomYieldInstruction
+	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient s_client = new HttpClient();
 		volatile bool m_done;
@@ -45,6 +45,11 @@ namespace UnityEngine
 				});
 			else
 				Finish(null, "Cannot connect to destination host " + uri.Host + " (only local addresses are served)");
+		}
+
+		public void Dispose()
+		{
+			m_bytes = new byte[0];
 		}
 
 		void Finish(byte[] data, string message)
