@@ -387,6 +387,8 @@ public class FenleraTests
 	[Theory]
 	[InlineData("en_US", "USD")]
 	[InlineData("en-US", "N/A")]
+	[InlineData("en_CA", "CAD")]
+	[InlineData("de_CH", "CHF")]
 	public void CurrencyCodeByLocale(string locale, string code)
 	{
 		string log = GameHarness.Capture(() => Assert.Equal(code, CurrencyHelper.GetCurrencyCode(locale)));

@@ -12,19 +12,19 @@ namespace Fenlera
 			{"en_US", "USD"},
 			{"en_GB", "GBP"},
 		
-			// EU
+			// Europe
 			{"de_DE", "EUR"},
 			{"de_AT", "EUR"},
-			{"de_LI", "EUR"},
+			{"de_LI", "CHF"},
 			{"de_LU", "EUR"},
-			{"de_CH", "EUR"},
+			{"de_CH", "CHF"},
 			{"fr_FR", "EUR"},
 			{"es_ES", "EUR"},
 			{"it_IT", "EUR"},
-			{"it_CH", "EUR"},
+			{"it_CH", "CHF"},
 			// Canada
-			{"en_CA", "CDN"},
-			{"fr_CA", "CDN"},
+			{"en_CA", "CAD"},
+			{"fr_CA", "CAD"},
 			// Brazil
 			{"pt_BR", "BRL"},
 			//Australia
