@@ -85,6 +85,13 @@ public class FenleraTests
 		nav.Push(m_views[2]);
 		nav.PopToViewController(m_views[1]);
 		Assert.Equal("Settings top Settings", Views());
+		nav.Push(m_views[3]);
+		nav.PopToViewController(m_views[1]);
+		Assert.Equal("Settings top Settings", Views());
+		nav.Push(m_views[2]);
+		nav.Push(m_views[3]);
+		nav.PopToViewController(m_views[1]);
+		Assert.Equal("Settings top Settings", Views());
 		nav.Push(m_views[2]);
 		nav.PopToRoot();
 		Assert.Equal("Home top Home", Views());
@@ -129,6 +136,10 @@ public class FenleraTests
 		Assert.False(nav.HasViewControllerInStack(m_views[1]));
 		Assert.Contains("Tried to pop when stack only has one item", GameHarness.Capture(nav.Pop));
 		Assert.Equal("Home top Home", Views());
+		nav.Push(m_views[1]);
+		nav.Push(m_views[3]);
+		nav.Pop();
+		Assert.Equal("Settings top Settings", Views());
 	}
 
 	[Fact]

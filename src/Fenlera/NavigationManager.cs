@@ -171,7 +171,8 @@ namespace Fenlera
             // return the active view itself.
             viewControllerStack.Remove(activeView); // Needed so getPreviousView can verify if shouldKeepInHistory on the previous ones
 
-            var previousView = GetPreviousView();
+            // A modal leaves the view beneath it on screen, so that view is returned to and kept.
+            var previousView = activeView.isModal ? viewControllerStack.Last() : GetPreviousView();
 
             activeView.OnHidden += () =>
             {
@@ -265,20 +266,26 @@ namespace Fenlera
 
             ViewController lowestView = null;
             var viewsToRemove = new List<ViewController>();
-            // Walks down from the top until the target is reached. Only non-modal views are
-            // collected for removal, and lowestView is the first of them met from the top.
-            int index = viewControllerStack.Count - 1;
+            // Walks down from the top until the target is reached, collecting every view above it
+            // for removal. lowestView is the first non-modal view met from the top; the modal views
+            // met before it are still on screen and are hidden here.
+            int index = viewControllerStack.Count - 2;
 
             while (activeView != targetViewController)
             {
+                viewsToRemove.Add(activeView);
+
                 if (!activeView.isModal)
                 {
-                    viewsToRemove.Add(activeView);
-
                     if (lowestView == null)
                     {
                         lowestView = activeView;
                     }
+                }
+                else if (lowestView == null)
+                {
+                    InvokePopOnViewController(activeView);
+                    TriggerOnModalWillHide(activeView);
                 }
 
                 activeView = viewControllerStack[index--];
@@ -289,9 +296,12 @@ namespace Fenlera
                 viewControllerStack.Remove(view);
             }
 
-            // Only lowestView is hidden before the target is shown.
-            InvokePopOnViewController(lowestView);
-            InvokePushOnViewController(targetViewController);
+            // With only modal views above it, the target stayed visible and is not shown again.
+            if (lowestView != null)
+            {
+                InvokePopOnViewController(lowestView);
+                InvokePushOnViewController(targetViewController);
+            }
         }
 
         /// <summary>
