@@ -286,6 +286,20 @@ public class FenleraTests
 	}
 
 	[Fact]
+	public void DropInStartsItsHeightAboveItsPlaceInACanvas()
+	{
+		GameObject go = null;
+		Boot(root => {
+			var canvas = Go("Canvas", root);
+			canvas.transform.position = new Vector3(540f, 960f, 0f);
+			go = Go("View", canvas.transform, false);
+			go.AddComponent<DropInActivator>();
+		});
+		go.CustomActivate(true);
+		Assert.Equal(new Vector3(0f, ((RectTransform)go.transform).sizeDelta.y, 0f), go.transform.localPosition);
+	}
+
+	[Fact]
 	public void ShakeBlurPageDotsScrollSnappingAndPlaneScrolling()
 	{
 		MeshRenderer quad = null;

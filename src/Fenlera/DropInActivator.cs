@@ -36,7 +36,7 @@ namespace Fenlera
             // Always waits at least 0.05 s. A delay of 0.2 gives 0.25 s.
             float finalDelay = !delay.HasValue ? 0.05f : 0.05f + delay.Value;
             // The start point is set before the tween so every Show starts from the same place.
-            rectTransform.position = new Vector2(0f, rectTransform.sizeDelta.y);
+            rectTransform.localPosition = new Vector2(0f, rectTransform.sizeDelta.y);
             rectTransform.DOLocalMoveY(0f, duration).SetDelay(finalDelay).OnComplete(() =>
             {
                 isActive = true;
