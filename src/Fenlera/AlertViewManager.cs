@@ -43,10 +43,10 @@ namespace Fenlera
                 // across showings.
                 currentAlert.OnWillHide += OnWillDismiss;
                 currentAlert.OnHide += OnDismiss;
+                if (OnAlertWillShow != null) OnAlertWillShow(currentAlert);
                 currentAlert.Show(() => {
                     if (OnAlertShown != null) OnAlertShown(currentAlert);
                 });
-                if (OnAlertWillShow != null) OnAlertWillShow(currentAlert);
             }
         }
 
