@@ -20,7 +20,7 @@ namespace Fenlera
         public override void Hide(float? delay, Action callback)
         {
             // Hiding shrinks to zero, which also leaves the scale ready for the next Show.
-            transform.DOScale(0f, scaleDuration).OnComplete(() => {
+            transform.DOScale(0f, scaleDuration).SetDelay(delay ?? 0f).OnComplete(() => {
                 gameObject.SetActive(false);
                 if (callback != null) {
                     callback();
@@ -31,7 +31,7 @@ namespace Fenlera
         public override void Show(float? delay, Action callback)
         {
             // Grows from whatever scale the object has when called.
-            transform.DOScale(1f, scaleDuration).OnComplete(() => {
+            transform.DOScale(1f, scaleDuration).SetDelay(delay ?? 0f).OnComplete(() => {
                 isActive = true;
                 if (callback != null) {
                     callback();
