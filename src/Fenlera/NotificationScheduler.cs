@@ -86,7 +86,7 @@ namespace Fenlera
 
 #if UNITY_ANDROID
 
-			var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 			using (var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
 				using (var activityLocalNotificationHandlerClass = new AndroidJavaClass("se.meldenix.wordbrain.notification.LocalNotificationHandler"))
@@ -142,7 +142,8 @@ namespace Fenlera
             #if UNITY_IOS
             _CancelAllLocalNotifications ();
             #elif UNITY_ANDROID
-            using (AndroidJavaObject currentActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity")) {
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity")) {
                 using (var activityLocalNotificationHandlerClass = new AndroidJavaClass("se.meldenix.wordbrain.notification.LocalNotificationHandler")) {
                     activityLocalNotificationHandlerClass.CallStatic("cancelAllNotifications", currentActivity);
                 }
