@@ -35,7 +35,7 @@ namespace Fenlera
 		{
 #if UNITY_EDITOR
 			
-			if (Input.GetKeyDown(KeyCode.S))
+			if (Input.GetKey(KeyCode.S))
 			{
 				if (OnShake != null)
 				{
