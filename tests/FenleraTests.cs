@@ -85,6 +85,13 @@ public class FenleraTests
 		nav.Push(m_views[2]);
 		nav.PopToViewController(m_views[1]);
 		Assert.Equal("Settings top Settings", Views());
+		nav.Push(m_views[3]);
+		nav.PopToViewController(m_views[1]);
+		Assert.Equal("Settings top Settings", Views());
+		nav.Push(m_views[2]);
+		nav.Push(m_views[3]);
+		nav.PopToViewController(m_views[1]);
+		Assert.Equal("Settings top Settings", Views());
 		nav.Push(m_views[2]);
 		nav.PopToRoot();
 		Assert.Equal("Home top Home", Views());
@@ -129,6 +136,10 @@ public class FenleraTests
 		Assert.False(nav.HasViewControllerInStack(m_views[1]));
 		Assert.Contains("Tried to pop when stack only has one item", GameHarness.Capture(nav.Pop));
 		Assert.Equal("Home top Home", Views());
+		nav.Push(m_views[1]);
+		nav.Push(m_views[3]);
+		nav.Pop();
+		Assert.Equal("Settings top Settings", Views());
 	}
 
 	[Fact]
@@ -275,6 +286,20 @@ public class FenleraTests
 	}
 
 	[Fact]
+	public void DropInStartsItsHeightAboveItsPlaceInACanvas()
+	{
+		GameObject go = null;
+		Boot(root => {
+			var canvas = Go("Canvas", root);
+			canvas.transform.position = new Vector3(540f, 960f, 0f);
+			go = Go("View", canvas.transform, false);
+			go.AddComponent<DropInActivator>();
+		});
+		go.CustomActivate(true);
+		Assert.Equal(new Vector3(0f, ((RectTransform)go.transform).sizeDelta.y, 0f), go.transform.localPosition);
+	}
+
+	[Fact]
 	public void ShakeBlurPageDotsScrollSnappingAndPlaneScrolling()
 	{
 		MeshRenderer quad = null;
@@ -387,6 +412,8 @@ public class FenleraTests
 	[Theory]
 	[InlineData("en_US", "USD")]
 	[InlineData("en-US", "N/A")]
+	[InlineData("en_CA", "CAD")]
+	[InlineData("de_CH", "CHF")]
 	public void CurrencyCodeByLocale(string locale, string code)
 	{
 		string log = GameHarness.Capture(() => Assert.Equal(code, CurrencyHelper.GetCurrencyCode(locale)));
