@@ -59,7 +59,7 @@ public class OpenBoxController : MonoBehaviour {
 			t += Time.deltaTime / duration;
 			// The interpolation factor grows with t squared so the drop accelerates; it can pass 1
 			// on the last frame.
-			float y = 0.5f * t * t / deltaY * g;
+			float y = 0.5f * t * t * duration * duration / deltaY * g;
 			transform.localPosition = Vector3.Lerp(fromPosition, targetPosition, y);
 
 			yield return null;

@@ -100,6 +100,7 @@ public class TreeStoreTests
 		GameHarness.Run("press TreeButton", "wait 5");
 		string screen = UnityEngine.Player.Screen();
 		Assert.Equal(2, screen.Split("BoxStack/Box(Clone) ").Length - 1);
+		Assert.Equal(new[] { 0f, 0.6f }, UnityEngine.Object.FindObjectsOfType<OpenBoxController>().Select(b => (float)Math.Round(b.transform.localPosition.y, 2)).OrderBy(y => y));
 		Assert.EndsWith("\"2\"", Line("BoxCount"));
 		int tiles = UsableTiles();
 
