@@ -127,8 +127,9 @@ public class BoxStackController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Opens the top box. Tiles are added to the saved inventory before any animation, so they are
-	/// granted even if the animation is cut short.
+	/// Opens the top box. Tiles are added to the saved inventory and the box is taken off the count
+	/// before any animation, so a cut-short animation neither loses the tiles nor leaves the box to
+	/// open again.
 	/// </summary>
 	private System.Collections.IEnumerator OpenBox() {
 		if (m_boxes.Count > 0 && !m_animating) {
@@ -146,6 +147,9 @@ public class BoxStackController : MonoBehaviour {
 				Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData().LocalInventory.AddToInventory(tileData);
 			}
 			boxController.SetupWithTiles (tileControllers, m_addedWater);
+			// Clamped at zero so an extra open can never push the count negative.
+			Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen = Mathf.Max(0, Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen - 1);
+			Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().PrevShownBoxes = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen;
 			// Keeps the world pose when reparenting, so the lerp below starts from where the box
 			// appears on screen.
 			boxController.transform.SetParent (Fenlera.Singleton<InventoryDatasource>.Instance.addedTilesTransform, true);
@@ -162,9 +166,6 @@ public class BoxStackController : MonoBehaviour {
 				boxController.transform.localScale = Vector3.Lerp (fromScale, Vector3.one * 3f, t);
 				yield return null;
 			}
-			// Clamped at zero so an extra open can never push the count negative.
-			Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen = Mathf.Max(0, Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen - 1);
-			Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().PrevShownBoxes = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen;
 			m_boxCountTextMesh.text = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen.ToString ();
 			if (Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen == 0) {
 				t = 0f;

@@ -118,6 +118,22 @@ public class TreeStoreTests
 		Assert.Equal(60, (int)saved["BonsaiWaterDrops"]);
 	}
 
+	// Quitting while an opened box still moves out of the stack saves its tiles and not the box, so it cannot be opened again.
+	[Fact]
+	public void ABoxOpenedAsTheGameQuitsIsNotKeptToOpenAgain()
+	{
+		GameHarness.Boot();
+		GameHarness.Run("wait 8");
+		Save.BoxesToOpen += 1;
+		GameHarness.Run("press TreeButton", "wait 5");
+		int tiles = UsableTiles();
+
+		GameHarness.Run(Tap(UnityEngine.Object.FindObjectOfType<BoxStackController>()), "wait 0.2", "quit");
+		JObject saved = Saved();
+		Assert.Equal(tiles + 6, saved["LocalInventory"]["UsableTiles"].Count());
+		Assert.Equal(0, (int)saved["BoxesToOpen"]);
+	}
+
 	// Tiles the boards and tutorials ask for are given first (World 1: S, T, a shuffle tile, E, S); a box ends with its boosters.
 	[Fact]
 	public void BoxTilesServeTheBoardsAsksFirstAndEndWithTheBoosters()
