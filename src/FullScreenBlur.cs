@@ -60,6 +60,11 @@ public class FullScreenBlur : Singleton<FullScreenBlur> {
     }
 
     public void CaptureAndBlurInstant(bool disableRenderCameras = false) {
+        // Stops a running fade-out first so it cannot hide the quad while the new blur is shown.
+        if (m_animateOutCoroutine != null) {
+            StopCoroutine(m_animateOutCoroutine);
+            m_animateOutCoroutine = null;
+        }
         Capture();
 
         if (disableRenderCameras) {
@@ -109,18 +114,18 @@ public class FullScreenBlur : Singleton<FullScreenBlur> {
         Capture();
 
         if (blockWholeAnimation) {
-            yield return AnimateBlur(blurSteps, duration);
+            yield return m_blurCoroutine = StartCoroutine(AnimateBlur(blurSteps, duration));
         } else {
 
             m_blurCoroutine = StartCoroutine(AnimateBlur(blurSteps, duration));
             // In non-blocking mode the caller resumes after one step's time, once the capture is
             // faded in, while the rest of the blur keeps animating.
             yield return new WaitForSeconds(duration / (float) blurSteps);
+        }
 
-            if (disableRenderCameras) {
-                foreach (Camera camera in camerasToRenderFrom) {
-                    camera.gameObject.SetActive(false);
-                }
+        if (disableRenderCameras) {
+            foreach (Camera camera in camerasToRenderFrom) {
+                camera.gameObject.SetActive(false);
             }
         }
     }
@@ -240,7 +245,7 @@ public class FullScreenBlur : Singleton<FullScreenBlur> {
         // to 0 along the eased curve.
         while (time < duration / 2f) {
             time += Time.deltaTime;
-            float zoom = Mathf.Lerp(fovMultiplier / zoomMultiplier, fovMultiplier, time * 2);
+            float zoom = Mathf.Lerp(fovMultiplier / zoomMultiplier, fovMultiplier, time * 2 / duration);
             transform.localScale = new Vector3(zoom, zoom, zoom);
             yield return null;
         }

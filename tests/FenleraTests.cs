@@ -341,6 +341,15 @@ public class FenleraTests
 		GameHarness.Run("wait 1");
 		Assert.False(quad.enabled);
 		Assert.Equal(0f, quad.material.color.a, 3);
+		// An instant blur while the fade-out still runs stays shown.
+		blurTester.test = true;
+		GameHarness.Run("wait 1.5");
+		blurTester.test = false;
+		GameHarness.Run("wait 0.1");
+		quad.GetComponent<FullScreenBlur>().CaptureAndBlurInstant();
+		GameHarness.Run("wait 1");
+		Assert.True(quad.enabled);
+		Assert.Equal(1f, quad.material.color.a, 3);
 
 		dots.SetActivePage(2);
 		var images = dots.GetComponentsInChildren<Image>();
