@@ -101,11 +101,15 @@ public class InventorySlot : MonoBehaviour {
 
 	public InventoryItem RemoveStackedItem(InventoryItem item) {
 		// Only removing the top item shows the next one and may shrink the slot away; any other
-		// item is just dropped from the list.
+		// item is dropped from the list and the badge follows the count.
 		if (item == GetNextStackedItem()) {
 			RemoveStackedItem ();
 		} else {
 			m_stackedItems.Remove(item);
+			m_stackCountBadge.text = m_stackedItems.Count.ToString();
+			if (m_stackedItems.Count == 1) {
+				HideBadge();
+			}
 		}
 		return item;
 	}
@@ -144,13 +148,14 @@ public class InventorySlot : MonoBehaviour {
 		float t = 0f;
 
 		yield return new WaitForSeconds (0.2f);
-		while (t < 1f) {
+		// Stops, and leaves the item shown, once it is on top again: the item above was removed.
+		while (t < 1f && item != GetNextStackedItem()) {
 			t += Time.deltaTime / 0.2f;
 			item.transform.localScale = Vector3.Lerp(Vector3.one, Vector3.zero, t);
 			item.transform.localPosition = Vector3.Lerp(Vector3.zero, m_stackOffset, t);
 			yield return null;
 		}
-		item.gameObject.SetActive(false);
+		item.gameObject.SetActive(item == GetNextStackedItem());
 	}
 
 	private void ShowBadge() {

@@ -98,6 +98,18 @@ public class BoardTests
 		Assert.True(BoardButtonController.Instance.backButton.interactable);
 	}
 
+	// Of two stacked tiles, the top one put back by undo and dragged out again at once leaves the one below shown in the tray.
+	[Fact]
+	public void ATileDraggedAgainRightAfterUndoLeavesTheTileBelowShown()
+	{
+		FocusSecondBoard(Tile('S'), Tile('S'));
+		DragFromTray('S', 2, 1);
+		GameHarness.Run("press UndoButton");
+		DragFromTray('S', 2, 1);
+		Assert.Equal(1, BaseInventoryLogics.Instance.TileCount());
+		Assert.Matches(@"InventorySlot\(Clone\)/\w+\(Clone\)/Text [^\n]*""S""", Player.Screen());
+	}
+
 	// A tile of another colour, or an unlock tile, is not picked up and stays in the tray.
 	[Theory]
 	[InlineData(TileType.DefaultTile, 1)]
