@@ -36,13 +36,12 @@ public class InventoryController : MonoBehaviour {
 			for (int j = 0; j < items.Count; j++) {
 				InventoryItem item = items[j];
 				if (item.removed) {
-					slot.RemoveStackedItem();
+					slot.RemoveStackedItem(item);
 					if (inventoryListener != null) {
 						inventoryListener.ItemRemoved(item);
-						// j only steps back when a listener is set; with no listener, the item
-						// after a removed one is skipped this frame.
-						j--;
 					}
+					// Steps back as the list has shrunk, so the next item is not skipped.
+					j--;
 				}
 			}
 			
