@@ -74,9 +74,9 @@ public class AppConfiguration : Fenlera.Singleton<AppConfiguration>
         {
             try
             {
-                // Parsing is culture-dependent, so "1.5" may fail or change meaning under a
-                // comma-decimal locale.
-                float result = float.Parse(value);
+                // The config text uses a dot decimal, so it is read the same under any device
+                // locale.
+                float result = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                 return result;
             }
             catch

@@ -167,4 +167,23 @@ public class SystemsTests
 		Assert.Equal(number, configuration.GetConfigurationFloat("KEY"));
 		Assert.Equal(flag, configuration.GetConfigurationBool("KEY"));
 	}
+
+	// The config's dot decimal reads the same under a comma-decimal device culture.
+	[Fact]
+	public void ConfigurationFloatReadsADotDecimalUnderACommaDecimalCulture()
+	{
+		Player.Reset();
+		System.Globalization.CultureInfo previous = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			AppConfiguration configuration = new GameObject("Configuration").AddComponent<AppConfiguration>();
+			configuration.LoadAppConfiguration(new Dictionary<string, EligibilityConclusionString> { { "KEY", new EligibilityConclusionString("0.25") } });
+			Assert.Equal(0.25f, configuration.GetConfigurationFloat("KEY"));
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = previous;
+		}
+	}
 }
