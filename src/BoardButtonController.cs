@@ -94,9 +94,8 @@ public class BoardButtonController : Singleton<BoardButtonController>, IFocusLis
     }
 
     private void Update() {
-        // GetKey is true on every held frame, but the back button is usually disabled once focus
-        // is left, which stops repeats.
-        if(Input.GetKey(KeyCode.Escape) && backButton.interactable) {
+        // GetKeyDown is true only on the frame the key goes down, so a held key goes back once.
+        if(Input.GetKeyDown(KeyCode.Escape) && backButton.interactable) {
             PressedBack();
         }
     }
