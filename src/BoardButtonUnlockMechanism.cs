@@ -133,6 +133,12 @@ public class BoardButtonUnlockMechanism : BaseBoardMechanic
             }
         }
 
+        // More glyph tiles in the word than free sockets: this glyph has none to go to.
+        if (glyphSocket == null)
+        {
+            yield break;
+        }
+
         glyphSocket.SetReserved();
         yield return StartCoroutine(gc.DoUnlock(glyphSocket));
     }

@@ -178,6 +178,19 @@ public class ProgressionTests
 		Assert.False(Board(1).IsUnlocked());
 	}
 
+	// BED holds both glyphs of the second board, but one of its two sockets is already lit: the glyph
+	// left without a socket is skipped, and the other still lights the free one.
+	[Fact]
+	public void AGlyphWithNoSocketLeftIsSkipped() {
+		GameHarness.Boot();
+		GameHarness.Run("wait 3", Board2, "wait 3");
+		Board(1).GetPlinth().GetComponentsInChildren<GlyphSocketController>()[0].SetGlyphActive(true);
+		string output = GameHarness.Run(SwipeBed, "wait 5");
+		Assert.Contains("WORDCOMPLETE", output);
+		Assert.DoesNotContain("Exception", output);
+		Assert.Equal(2, Count(Sockets));
+	}
+
 	// The first room's door (hint on) opens only for its word in order: a letter out of order is
 	// refused, one in another slot leaves the door shut.
 	[Theory]
