@@ -154,8 +154,8 @@ public class BonsaiViewController : Singleton<BonsaiViewController> {
     }
 
     public void BackPressed() {
-        // Only returns early when all three conditions hold together.
-        if (m_boxStackController.IsAnimating() && !m_cameraAnimation.isPlaying && Singleton<PopupController>.Instance.IsVisible()) {
+        // Ignored while boxes or the camera are animating, or while a popup is open.
+        if (m_boxStackController.IsAnimating() || m_cameraAnimation.isPlaying || Singleton<PopupController>.Instance.IsVisible()) {
             return;
         }
         if (m_viewingStore) {

@@ -360,7 +360,7 @@ public class BonzaiController : MonoBehaviour
 		}
 		// The simulation steps only while physics is fully off. If physics is on, it is shut down
 		// first and the water waits.
-		if (this.m_bonsaiData.waterToConsume > this.SimulationStepLength())
+		if (this.m_bonsaiData.waterToConsume >= this.SimulationStepLength())
 		{
 			if (this.physicsEnabled && !this.physicsDisabling)
 			{

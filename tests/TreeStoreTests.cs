@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Fenlera;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -89,6 +90,19 @@ public class TreeStoreTests
 		for (int i = 0; i < 2; i++)
 			Assert.Equal(drops * TimeSpan.FromSeconds(9).Ticks, Save.LocalInventory.GetGrowingTile(i).DetractedTime, TimeSpan.FromMilliseconds(1).Ticks);
 		Assert.All(Slots(), s => Assert.Equal(level == 1, s.IsTileGrowing()));
+	}
+
+	// With four simulation steps a drop, each drop is used up in exactly four steps and the next one follows: the
+	// first level's three drops level the tree up.
+	[Fact]
+	public void WateringWithFourStepsADropSpendsEveryDrop()
+	{
+		GameHarness.Boot();
+		typeof(BonsaiLevel).GetField("m_simulationStepsPerWater", BindingFlags.Instance | BindingFlags.NonPublic)
+			.SetValue(Resources.Load<BonsaiLevelSettings>("Bonsai/BonsaiLevelSettings").GetLevel(1), 4);
+		GameHarness.Run("wait 8", "press TreeButton", "wait 10", "press WaterButton", "wait 6");
+		Assert.Equal(1, Save.BonsaiTreeData.currentLevel);
+		Assert.Equal(7, Save.BonsaiWaterDrops);
 	}
 
 	[Fact]
@@ -244,5 +258,21 @@ public class TreeStoreTests
 		Assert.DoesNotContain("purchaseProduct", output);
 		Assert.Contains("\"PURCHASE NOT AVAILABLE\"", Line("PopupText"));
 		Assert.Equal(1, Save.BoxesToOpen);
+	}
+
+	// Back is ignored while the store's camera clip runs or a popup is open; afterwards it leaves the store.
+	[Fact]
+	public void BackWaitsForTheStoresCameraAndItsPopup()
+	{
+		GameHarness.Boot();
+		GameHarness.Run("wait 0.5");
+		Save.BoxesToOpen = 1;
+		GameHarness.Run("press TreeButton", "wait 1", "press StoreButton", "press BackButton", "wait 1");
+		Assert.DoesNotContain("TreeButtons/StoreButton", UnityEngine.Player.Screen());
+		GameHarness.Run(Tap(Product("3 GIFT BOXES")), "wait 1", "press BackButton", "wait 1");
+		Assert.Contains("\"PURCHASE NOT AVAILABLE\"", Line("PopupText"));
+		Assert.DoesNotContain("TreeButtons/StoreButton", UnityEngine.Player.Screen());
+		GameHarness.Run("press PopupCloseButton", "wait 1", "press BackButton", "wait 2");
+		Assert.Contains("TreeButtons/StoreButton", UnityEngine.Player.Screen());
 	}
 }
