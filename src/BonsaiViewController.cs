@@ -154,8 +154,9 @@ public class BonsaiViewController : Singleton<BonsaiViewController> {
     }
 
     public void BackPressed() {
-        // Ignored while boxes or the camera are animating, or while a popup is open.
-        if (m_boxStackController.IsAnimating() || m_cameraAnimation.isPlaying || Singleton<PopupController>.Instance.IsVisible()) {
+        // Ignored while the camera is animating or a popup is open, and outside the store while
+        // boxes are animating; the store may be left as its bought boxes count up.
+        if ((m_boxStackController.IsAnimating() && !m_viewingStore) || m_cameraAnimation.isPlaying || Singleton<PopupController>.Instance.IsVisible()) {
             return;
         }
         if (m_viewingStore) {
