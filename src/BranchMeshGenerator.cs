@@ -70,7 +70,8 @@ public class BranchMeshGenerator : MonoBehaviour {
 
         SetTreeRingShape();
         GenerateBranch(branch, 0, shouldRegenerateTriangles);
-        SetTreeMesh(shouldRegenerateTriangles);
+        // Optimize reorders the mesh's vertices, so the kept triangles are set again with every update.
+        SetTreeMesh(true);
     }
 
     void SetTreeMesh(bool setTriangles)

@@ -67,6 +67,24 @@ public class TreeStoreTests
 		Assert.Equal(2, UsableTiles());
 	}
 
+	// A grown branch's mesh joins the same points as a mesh made afresh from its data.
+	[Fact]
+	public void GrownBranchMeshesMatchTheirBranches()
+	{
+		GrowFirstLevelAndPick();
+		GameHarness.Run("press TreeButton", "wait 3");
+		BranchInstanceController[] branches = UnityEngine.Object.FindObjectsOfType<BranchInstanceController>();
+		Assert.NotEmpty(branches);
+		foreach (BranchInstanceController branch in branches)
+		{
+			Mesh grown = branch.GetComponent<MeshFilter>().sharedMesh;
+			var fresh = new GameObject("Fresh").AddComponent<BranchMeshGenerator>();
+			fresh.Generate(branch.GetBranchData());
+			Mesh made = fresh.GetComponent<MeshFilter>().sharedMesh;
+			Assert.Equal(made.triangles.Select(i => made.vertices[i]), grown.triangles.Select(i => grown.vertices[i]));
+		}
+	}
+
 	// Each drop takes TIME_PERCENT_PER_WATER of NEXT_REWARD_HOURS (0.25 x 36 s) off every growing tile; level 2 needs 4 drops
 	// and finishes all tiles; with no drops the water button cannot be pressed.
 	[Theory]

@@ -145,7 +145,23 @@ namespace UnityEngine
 		public Bounds bounds { get; set; }
 
 		public void MarkDynamic() { }
-		public void Optimize() { }
+		// As the engine documents, reorders the vertices (first use in the triangles first) and remaps the triangles.
+		public void Optimize()
+		{
+			var order = new List<int>();
+			var index = new int[m_vertices.Length];
+			for (int i = 0; i < index.Length; i++) index[i] = -1;
+			foreach (int t in m_triangles) if (index[t] < 0) { index[t] = order.Count; order.Add(t); }
+			for (int i = 0; i < index.Length; i++) if (index[i] < 0) { index[i] = order.Count; order.Add(i); }
+			Vector3[] vertices = m_vertices, normals = m_normals;
+			Vector2[] uv = m_uv;
+			Color[] colors = m_colors;
+			m_vertices = order.ConvertAll(i => vertices[i]).ToArray();
+			if (normals.Length == index.Length) m_normals = order.ConvertAll(i => normals[i]).ToArray();
+			if (uv.Length == index.Length) m_uv = order.ConvertAll(i => uv[i]).ToArray();
+			if (colors.Length == index.Length) m_colors = order.ConvertAll(i => colors[i]).ToArray();
+			for (int i = 0; i < m_triangles.Length; i++) m_triangles[i] = index[m_triangles[i]];
+		}
 
 		public void RecalculateNormals()
 		{
