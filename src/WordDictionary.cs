@@ -12,8 +12,7 @@ public class WordDictionary
 	private byte[] dawg;
 	private List<string> commonWords = new List<string>();
 	/// <summary>
-	/// Bucket i holds words of length i+2, but the load condition fills only lengths 2 to 5; bucket
-	/// 4 stays empty.
+	/// Bucket i holds words of length i+2, lengths 2 to 6.
 	/// </summary>
 	private List<string>[] splitCommonWords = new List<string>[5];
 	
@@ -63,7 +62,7 @@ public class WordDictionary
 			string word = wordReader.ReadLine ();
 			while (word != null) {
 				commonWords.Add (word);
-				if (word.Length > 1 && word.Length - 2 < splitCommonWords.Length - 1) {
+				if (word.Length > 1 && word.Length - 2 < splitCommonWords.Length) {
 					splitCommonWords [word.Length - 2].Add (word);
 				}
 				word = wordReader.ReadLine ();
@@ -174,11 +173,15 @@ public class WordDictionary
 				rootNodeOffset++;
 			}
 			// Negative results pick a letter that ends a word and stop; non-negative ones follow a
-			// child edge.
-			int index = Random.Range(-i2,k-1);
+			// child edge. A letter without children leads to the letterless terminator, where the
+			// word ends.
+			int index = Random.Range(-i2,k+1);
 			if(index<0) {
 				word[letterCount]=endLetters[-index-1];
 				letterCount++;
+				break;
+			}
+			if(letters[index]==0) {
 				break;
 			}
 			rootNodeOffset=offsets[index];

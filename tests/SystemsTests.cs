@@ -100,6 +100,16 @@ public class SystemsTests
 		}
 	}
 
+	// A word walked down the word data may start with any letter and ends where a word ends.
+	[Fact]
+	public void WalkedRandomWordsAreDictionaryWords()
+	{
+		Board board = NewBoard();
+		string[] words = Enumerable.Range(0, 200).Select(i => board.dictionary.RandomWord()).ToArray();
+		Assert.All(words, word => Assert.True(board.dictionary.LookUpWordDawg(word), word));
+		Assert.Contains(words, word => word[0] == 'Z');
+	}
+
 	[Theory]
 	[InlineData('A', true)]
 	[InlineData('Y', false)]
