@@ -21,17 +21,17 @@ public class SaveDataModel
 
     /// <summary>
     /// Worlds are made lazily: asking past the end grows the array and builds only the requested
-    /// world.
+    /// world; a world skipped that way is built when it is asked for.
     /// </summary>
     public WorldData GetWorldData(int worldDataIndex)
     {
-        if (m_allWorldData != null && worldDataIndex < m_allWorldData.Length)
+        if (m_allWorldData != null && worldDataIndex < m_allWorldData.Length && m_allWorldData[worldDataIndex] != null)
         {
             return m_allWorldData[worldDataIndex];
         }
 
         // When the request skips ahead, the worlds in between stay null until they are asked for.
-        WorldData[] newArray = new WorldData[worldDataIndex + 1];
+        WorldData[] newArray = new WorldData[Mathf.Max(worldDataIndex + 1, m_allWorldData != null ? m_allWorldData.Length : 0)];
 
         if (m_allWorldData != null)
         {

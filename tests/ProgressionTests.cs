@@ -221,6 +221,18 @@ public class ProgressionTests
 		Assert.Equal("World2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 
+	// A world asked for ahead of the saved ones, then one that it skipped: each is built from its blueprint.
+	[Fact]
+	public void ASkippedWorldIsBuiltWhenAskedFor() {
+		GameHarness.Boot();
+		GameHarness.Run("wait 3");
+		SaveDataModel save = new SaveDataModel();
+		WorldData second = save.GetWorldData(1);
+		Assert.Equal(Save().GetWorldData(0).WorldID, save.GetWorldData(0).WorldID);
+		Assert.Same(second, save.GetWorldData(1));
+		Assert.Equal(0, save.GetCurrentWorldIndex());
+	}
+
 	// Both boards unlocked, the game quits before the door: after a restart the door is tapped and takes
 	// its letters; the next room, saved as the door opens, is current after another restart.
 	[Fact]
