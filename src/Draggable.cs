@@ -152,9 +152,6 @@ public class Draggable : MonoBehaviour {
     public void Pickup(BaseDragController controller, IDragSession session) {
         Vector2 mousePosition = Input.mousePosition;
         Ray ray = Camera.main.ScreenPointToRay(mousePosition);
-        // World position here while Update stores local or layer positions, so the first sample
-        // can be off.
-        lastPosition = transform.position;	// For calculate the velocity of dragging
 
         // Initialize session, inform controller that drag has begun
         isDragged = true;
@@ -164,6 +161,8 @@ public class Draggable : MonoBehaviour {
         controller.OnPickup(mousePosition, ray, this);
         // OnPickup runs before the controller gains control.
         ChangeController(controller);
+        // Measured as Update measures its samples: local to the new parent, or the cursor on the reference layer.
+        lastPosition = referenceLayer != null ? referenceLayer.transform.InverseTransformPoint(ray.GetPoint(referenceLayer.transform.localPosition.z)) : transform.localPosition;	// For calculate the velocity of dragging
     }
 
     /// Tells the draggable that it is no longer grabbed.
@@ -195,7 +194,10 @@ public class Draggable : MonoBehaviour {
 			// Adding the buffer length keeps the index non-negative when stepping back past zero.
 			arrayPosition = (arrayPosition + movingAverageCount) % movingAverageCount;
 
-			result += movingAverageDeltaPositions[arrayPosition] * movingAverageDeltaTimes[arrayPosition] * deltaWeight;
+			// A slot not yet filled holds no time and counts as no motion.
+			if (movingAverageDeltaTimes[arrayPosition] > 0) {
+				result += movingAverageDeltaPositions[arrayPosition] / movingAverageDeltaTimes[arrayPosition] * deltaWeight;
+			}
 		}
 		
 		return result;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -96,6 +97,59 @@ public class BoardTests
 		Assert.Equal('S', BaseInventoryLogics.Instance.GetAllTiles().Single().tileData.Letter);
 		Assert.Single(LocalInventory.GetTilesWithColor(0));
 		Assert.True(BoardButtonController.Instance.backButton.interactable);
+	}
+
+	// Records what the board's drag session reads on each held frame: the object's place and velocity.
+	class RecordingSession : IDragSession
+	{
+		public List<Vector3> Positions = new List<Vector3>(), Velocities = new List<Vector3>();
+		public void OnDraggableSelected(Draggable draggable, int touchId) { }
+		public void OnDragStarted(Draggable draggable) { }
+		public void OnDragFinished(Draggable draggable) { }
+		public void UpdateSession(Vector2 mousePosition, Ray ray, Draggable draggable)
+		{
+			Positions.Add(draggable.transform.localPosition);
+			Velocities.Add(draggable.GetVelocity());
+		}
+	}
+
+	// An object picked up onto a drag plane facing the camera, as tray tiles are, dragged right at an even speed.
+	static Draggable DragOnPlane(float planeOffset, RecordingSession session)
+	{
+		Player.Reset();
+		PlaneDragController plane = null;
+		Draggable draggable = null;
+		Player.RegisterScene("DragPlane", () => {
+			GameObject camera = new GameObject("Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			camera.transform.position = new Vector3(0f, 0f, -10f);
+			plane = new GameObject("DragPlane").AddComponent<PlaneDragController>();
+			plane.planeOffset = planeOffset;
+			draggable = new GameObject("Draggable").AddComponent<Draggable>();
+		});
+		Player.Boot(Directory.CreateTempSubdirectory("game-test-").FullName, "DragPlane");
+		draggable.Pickup(plane, session);
+		GameHarness.Run("drag 540 960 640 960 740 960 840 960 940 960");
+		return draggable;
+	}
+
+	// Dragged at an even speed, the velocity, its moving average included, is the object's own.
+	[Fact]
+	public void DraggedObjectsVelocityIsItsSpeed()
+	{
+		var session = new RecordingSession();
+		DragOnPlane(0f, session);
+		int last = session.Positions.Count - 1;
+		Vector3 step = (session.Positions[last] - session.Positions[last - 1]) / Time.deltaTime;
+		Assert.Equal(step.x, session.Velocities[last].x, 0.05f * step.x);
+	}
+
+	// The plane offset moves the drag plane along its normal, towards the camera.
+	[Fact]
+	public void DragPlaneOffsetMovesThePlaneTowardsTheCamera()
+	{
+		Assert.Equal(-1f, DragOnPlane(1f, new RecordingSession()).transform.localPosition.z, 0.05f);
 	}
 
 	// A tile of another colour, or an unlock tile, is not picked up and stays in the tray.
