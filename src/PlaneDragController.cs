@@ -40,7 +40,7 @@ public class PlaneDragController : BaseDragController
 
     public override void UpdateDrag(Vector2 mousePosition, Ray ray, Draggable draggable)
     {
-        Plane p = new Plane(transform.rotation * Vector3.back, transform.position + (planeOffset * transform.up));
+        Plane p = new Plane(transform.rotation * Vector3.back, transform.position + (planeOffset * (transform.rotation * Vector3.back)));
 
         if (draggable.referenceLayer != null)
         {
