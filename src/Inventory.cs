@@ -118,8 +118,8 @@ public class Inventory
                     }
                 }
                 // With 2 vowels in 10 tiles the modifier is 1 - 4/10 = 0.6; an empty inventory
-                // divides by zero.
-                float rateModifier = 1f - (float)(num * 2) / (float)this.UsableTiles.Count;
+                // holds no vowels and gives 1.
+                float rateModifier = (this.UsableTiles.Count > 0) ? (1f - (float)(num * 2) / (float)this.UsableTiles.Count) : 1f;
                 tileData.Letter = Fenlera.Singleton<Board>.Instance.GetRandomLetter(rateModifier);
             }
         }
