@@ -124,7 +124,7 @@ public class PhysicsSpringDragController : ThresholdDragController
         }
         else
         {
-            p = new Plane(transform.rotation * Vector3.back, transform.position + (planeOffset * transform.up));
+            p = new Plane(transform.rotation * Vector3.back, transform.position + (planeOffset * (transform.rotation * Vector3.back)));
         }
 
         float enter;
