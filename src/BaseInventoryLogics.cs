@@ -125,20 +125,16 @@ public class BaseInventoryLogics : Singleton<BaseInventoryLogics>, IInventoryLis
 	{
 		foreach (BoardTileBlueprint item in requiredTiles)
 		{
-			bool flag = false;
-			List<TileController>.Enumerator enumerator2;
-
-			enumerator2 = this.tiles.GetEnumerator();
-			while (enumerator2.MoveNext())
+			bool alreadyShown = false;
+			foreach (TileController current in this.tiles)
 			{
-				TileController current = enumerator2.Current;
 				if (current.tileData.Type == item.GetTileType() && current.tileData.Letter == item.GetPrefilledCharacter())
 				{
-					flag = true;
+					alreadyShown = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!alreadyShown)
 			{
 				TileData tile = new TileData
 				{
