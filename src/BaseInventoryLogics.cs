@@ -41,11 +41,9 @@ public class BaseInventoryLogics : Singleton<BaseInventoryLogics>, IInventoryLis
 
 	private void Start()
 	{
-		TileController[] componentsInChildren;
-
 		// The `true` argument also includes inactive child tiles, so every one of them gets a
 		// random letter.
-		componentsInChildren = this.GetComponentsInChildren<TileController>(true);
+		TileController[] componentsInChildren = this.GetComponentsInChildren<TileController>(true);
 		foreach (TileController tileController in componentsInChildren)
 		{
 			char randomLetter = Singleton<Board>.Instance.GetRandomLetter();
@@ -222,10 +220,8 @@ public class BaseInventoryLogics : Singleton<BaseInventoryLogics>, IInventoryLis
 
 	private IEnumerator HideInventoryCoroutine()
 	{
-		float duration;
-		float t;
-		duration = 0.4f;
-		t = 0f;
+		float duration = 0.4f;
+		float t = 0f;
 
 		while (t < 1f)
 		{
@@ -243,19 +239,14 @@ public class BaseInventoryLogics : Singleton<BaseInventoryLogics>, IInventoryLis
 
 	public virtual void ReturnRemovedTiles()
 	{
-		List<TileController> list;
 		// Iterates a copy because ItemAdded removes entries from removedTiles, and that may run
 		// during AddItem.
-		list = new List<TileController>(removedTiles);
+		List<TileController> list = new List<TileController>(removedTiles);
 		foreach (TileController item in list)
 		{
-			InventoryController inventoryController;
-			InventoryItem component;
-
-			inventoryController = this.inventoryController;
-			component = item.GetComponent<InventoryItem>();
+			InventoryItem component = item.GetComponent<InventoryItem>();
 			// Reuses the same sort index the tile had when it was first added.
-			inventoryController.AddItem(component, this.GetIndexForTile(item.tileData), true);
+			this.inventoryController.AddItem(component, this.GetIndexForTile(item.tileData), true);
 			item.GetComponent<InventoryItem>().enabled = true;
 			item.GetComponent<InventoryItem>().controlRotation = true;
 		}
@@ -268,9 +259,7 @@ public class BaseInventoryLogics : Singleton<BaseInventoryLogics>, IInventoryLis
 	/// </summary>
 	public virtual void FlushRemovedTiles()
 	{
-		Inventory localInventory;
-		
-		localInventory = Singleton<SaveDataManager>.Instance.GetSaveData().LocalInventory;
+		Inventory localInventory = Singleton<SaveDataManager>.Instance.GetSaveData().LocalInventory;
 		foreach (TileController removedTile in this.removedTiles)
 		{
 			localInventory.RemoveFromInventory(removedTile.tileData.GlobalID);
@@ -280,8 +269,7 @@ public class BaseInventoryLogics : Singleton<BaseInventoryLogics>, IInventoryLis
 
 	public virtual void ItemAdded(InventoryItem item)
 	{
-		TileController component;
-		component = item.GetComponent<TileController>();
+		TileController component = item.GetComponent<TileController>();
 		// Only tiles that were taken out earlier move back. Tiles added through AddTile are
 		// already in `tiles`.
 		if (this.removedTiles.Contains(component))
@@ -293,32 +281,24 @@ public class BaseInventoryLogics : Singleton<BaseInventoryLogics>, IInventoryLis
 
 	public virtual void ItemRemoved(InventoryItem item)
 	{
-		TileController component;
-		component = item.GetComponent<TileController>();
+		TileController component = item.GetComponent<TileController>();
 		this.tiles.Remove(component);
 		this.removedTiles.Add(component);
 	}
 
 	public virtual void AddTile(TileController tile)
 	{
-		InventoryItem componentInChildren;
-		int indexForTile;
-
-		componentInChildren = tile.GetComponent<InventoryItem>();
-		indexForTile = GetIndexForTile(tile.tileData);
+		InventoryItem componentInChildren = tile.GetComponent<InventoryItem>();
+		int indexForTile = GetIndexForTile(tile.tileData);
 		this.inventoryController.AddItem(componentInChildren, indexForTile, true);
 		tiles.Add(tile);
 	}
 
 	public virtual void AddTile(TileData tileData)
 	{
-		GameObject gameObject;
-		InventoryItem component;
-		int indexForTile;
-
-		gameObject = Singleton<TileFactory>.Instance.CreateTileFromTileData(tileData);
-		component = gameObject.GetComponent<InventoryItem>();
-		indexForTile = GetIndexForTile(tileData);
+		GameObject gameObject = Singleton<TileFactory>.Instance.CreateTileFromTileData(tileData);
+		InventoryItem component = gameObject.GetComponent<InventoryItem>();
+		int indexForTile = GetIndexForTile(tileData);
 		this.inventoryController.AddItem(component, indexForTile, false);
 		tiles.Add(gameObject.GetComponent<TileController>());
 	}
