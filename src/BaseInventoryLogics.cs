@@ -241,12 +241,12 @@ public class BaseInventoryLogics : Singleton<BaseInventoryLogics>, IInventoryLis
 	{
 		// Iterates a copy because ItemAdded removes entries from removedTiles, and that may run
 		// during AddItem.
-		List<TileController> list = new List<TileController>(removedTiles);
-		foreach (TileController item in list)
+		List<TileController> tilesToReturn = new List<TileController>(removedTiles);
+		foreach (TileController item in tilesToReturn)
 		{
-			InventoryItem component = item.GetComponent<InventoryItem>();
+			InventoryItem inventoryItem = item.GetComponent<InventoryItem>();
 			// Reuses the same sort index the tile had when it was first added.
-			this.inventoryController.AddItem(component, this.GetIndexForTile(item.tileData), true);
+			this.inventoryController.AddItem(inventoryItem, this.GetIndexForTile(item.tileData), true);
 			item.GetComponent<InventoryItem>().enabled = true;
 			item.GetComponent<InventoryItem>().controlRotation = true;
 		}
@@ -269,38 +269,38 @@ public class BaseInventoryLogics : Singleton<BaseInventoryLogics>, IInventoryLis
 
 	public virtual void ItemAdded(InventoryItem item)
 	{
-		TileController component = item.GetComponent<TileController>();
+		TileController tile = item.GetComponent<TileController>();
 		// Only tiles that were taken out earlier move back. Tiles added through AddTile are
 		// already in `tiles`.
-		if (this.removedTiles.Contains(component))
+		if (this.removedTiles.Contains(tile))
 		{
-			this.removedTiles.Remove(component);
-			this.tiles.Add(component);
+			this.removedTiles.Remove(tile);
+			this.tiles.Add(tile);
 		}
 	}
 
 	public virtual void ItemRemoved(InventoryItem item)
 	{
-		TileController component = item.GetComponent<TileController>();
-		this.tiles.Remove(component);
-		this.removedTiles.Add(component);
+		TileController tile = item.GetComponent<TileController>();
+		this.tiles.Remove(tile);
+		this.removedTiles.Add(tile);
 	}
 
 	public virtual void AddTile(TileController tile)
 	{
-		InventoryItem componentInChildren = tile.GetComponent<InventoryItem>();
+		InventoryItem inventoryItem = tile.GetComponent<InventoryItem>();
 		int indexForTile = GetIndexForTile(tile.tileData);
-		this.inventoryController.AddItem(componentInChildren, indexForTile, true);
+		this.inventoryController.AddItem(inventoryItem, indexForTile, true);
 		tiles.Add(tile);
 	}
 
 	public virtual void AddTile(TileData tileData)
 	{
-		GameObject gameObject = Singleton<TileFactory>.Instance.CreateTileFromTileData(tileData);
-		InventoryItem component = gameObject.GetComponent<InventoryItem>();
+		GameObject tileObject = Singleton<TileFactory>.Instance.CreateTileFromTileData(tileData);
+		InventoryItem inventoryItem = tileObject.GetComponent<InventoryItem>();
 		int indexForTile = GetIndexForTile(tileData);
-		this.inventoryController.AddItem(component, indexForTile, false);
-		tiles.Add(gameObject.GetComponent<TileController>());
+		this.inventoryController.AddItem(inventoryItem, indexForTile, false);
+		tiles.Add(tileObject.GetComponent<TileController>());
 	}
 
 	/// <summary>
