@@ -168,11 +168,11 @@ public class AnalyticsManager : Fenlera.Singleton<AnalyticsManager>
         Analytics.SetUserId(SystemInfo.deviceUniqueIdentifier);
         Fenlera.Singleton<IAPOffers>.Instance.OnSuccessfulPurchaseMade += OnSuccessfulPurchaseMade;
     }
-    void OnSuccessfulPurchaseMade(IAPOfferType arg1, IAPReceiptData arg2)
+    void OnSuccessfulPurchaseMade(IAPOfferType offer, IAPReceiptData receipt)
     {
        Dictionary<string,object> parameters = new Dictionary<string, object>();
         // The Android product ID is reported on every platform.
-        parameters.Add("productId",arg1.AndroidProductID);
+        parameters.Add("productId",offer.AndroidProductID);
         // Holds the currency symbol of the main currency, not a price amount.
         parameters.Add("localPrice",Fenlera.Singleton<IAPOffers>.Instance.GetCurrencySymbol(Fenlera.Singleton<IAPOffers>.Instance.MainCurrencyType));
         //sending unity analytics data
