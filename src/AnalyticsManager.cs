@@ -50,12 +50,12 @@ public class AnalyticsManager : Fenlera.Singleton<AnalyticsManager>
         RoomData rd = wd.GetCurrentRoomData();
         Dictionary<string,object> parameters= new Dictionary<string, object>();
         parameters.Add("RoomID",wd.WorldID+"_"+rd.RoomID);
-        int wordIndex = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData().GetWorldDataIndex(wd);
+        int worldIndex = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData().GetWorldDataIndex(wd);
         int roomIndex = wd.GetRoomDataIndex(rd);
         // If either index is negative, TotalLevelIndex is left out but RoomID is still sent.
-        if(wordIndex >=0 && roomIndex >=0){
+        if(worldIndex >=0 && roomIndex >=0){
             int totalBoards =0;
-            for(int w =0; w<wordIndex;w++){
+            for(int w =0; w<worldIndex;w++){
                 WorldData wd2 = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData().GetWorldData(w);
                 int _noRoom =  wd2.GetNumberOfRooms();
                 for(int r =0;r<_noRoom;r++){
@@ -97,11 +97,11 @@ public class AnalyticsManager : Fenlera.Singleton<AnalyticsManager>
         RoomData rd = wd.GetCurrentRoomData();
         Dictionary<string,object> parameters= new Dictionary<string, object>();
         parameters.Add("RoomID",wd.WorldID+"_"+rd.RoomID);
-        int wordIndex = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData().GetWorldDataIndex(wd);
+        int worldIndex = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData().GetWorldDataIndex(wd);
         int roomIndex = wd.GetRoomDataIndex(rd);
-        if(wordIndex >=0 && roomIndex >=0){
+        if(worldIndex >=0 && roomIndex >=0){
             int totalBoards =0;
-            for(int w =0; w<wordIndex;w++){
+            for(int w =0; w<worldIndex;w++){
                 WorldData wd2 = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData().GetWorldData(w);
                 int _noRoom =  wd2.GetNumberOfRooms();
                 for(int r =0;r<_noRoom;r++){
@@ -126,17 +126,17 @@ public class AnalyticsManager : Fenlera.Singleton<AnalyticsManager>
         RoomData rd = wd.GetCurrentRoomData();
         Dictionary<string,object> parameters= new Dictionary<string, object>();
         parameters.Add("LevelID",wd.WorldID+"_"+rd.RoomID+"_"+bd.LevelID);
-        int wordIndex = sdm.GetWorldDataIndex(wd);
+        int worldIndex = sdm.GetWorldDataIndex(wd);
         int roomIndex = wd.GetRoomDataIndex(rd);
         int boardIndex = rd.GetBoardDataIndex(bd);
         // These indices are sent as they are, even when negative; only TotalLevelIndex depends on
         // all three being non-negative.
-        parameters.Add("WorldIndex", wordIndex);
+        parameters.Add("WorldIndex", worldIndex);
         parameters.Add("RoomIndex", roomIndex);
         parameters.Add("BoardIndex", boardIndex);
-        if(wordIndex >=0 && roomIndex >=0 && boardIndex >=0){
+        if(worldIndex >=0 && roomIndex >=0 && boardIndex >=0){
             int totalBoards =0;
-            for(int w =0; w<wordIndex;w++){
+            for(int w =0; w<worldIndex;w++){
                 WorldData wd2 = sdm.GetWorldData(w);
                 int _noRoom =  wd2.GetNumberOfRooms();
                 for(int r =0;r<_noRoom;r++){
