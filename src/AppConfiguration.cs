@@ -15,9 +15,9 @@ public class AppConfiguration : Fenlera.Singleton<AppConfiguration>
         m_appConfig = new Dictionary<string, EligibilityConclusionString>();
         if (conclusionNode != null)
         {
-            foreach (var val in conclusionNode)
+            foreach (var entry in conclusionNode)
             {
-                m_appConfig[val.Key] = val.Value;
+                m_appConfig[entry.Key] = entry.Value;
             }
         }
 
