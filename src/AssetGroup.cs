@@ -32,12 +32,12 @@ public class AssetGroup : ScriptableObject
         if (m_optimisedDictionary == null)
             Optimise();
 
-        Object obj = null;
-        m_optimisedDictionary.TryGetValue(assetName, out obj);
+        Object asset = null;
+        m_optimisedDictionary.TryGetValue(assetName, out asset);
 
         // A name match of the wrong type returns null instead of throwing.
-        if (obj is T)
-            return obj as T;
+        if (asset is T)
+            return asset as T;
 
         return null;
     }
