@@ -30,8 +30,8 @@ public class AssetReference
 
     public T Get<T>() where T : UnityEngine.Object
     {
-        var thing = GetAsset();
-        if (thing == null)
+        var asset = GetAsset();
+        if (asset == null)
             return null;
 
         return GetAsset() as T;
