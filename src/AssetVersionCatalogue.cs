@@ -548,7 +548,7 @@ public class AssetVersionCatalogue : Fenlera.Singleton<AssetVersionCatalogue>, L
         {
             List<System.Object> data = result.GetResult();
                                                            
-            List<DownloadableAsset> vd = new List<DownloadableAsset>();
+            List<DownloadableAsset> serverAssets = new List<DownloadableAsset>();
             List<string> filesToDelete = new List<string>();
             // The reply mixes asset entries and strings. The strings are collected into
             // filesToDelete, but this method does not use them further.
@@ -556,7 +556,7 @@ public class AssetVersionCatalogue : Fenlera.Singleton<AssetVersionCatalogue>, L
             {
                 if (o is DownloadableAsset)
                 {
-                    vd.Add(o as DownloadableAsset);
+                    serverAssets.Add(o as DownloadableAsset);
                 }
                 else if (o is string)
                 {
@@ -567,7 +567,7 @@ public class AssetVersionCatalogue : Fenlera.Singleton<AssetVersionCatalogue>, L
             // The queue is rebuilt from this reply only. If the query fails, the old queue is
             // kept.
             m_toDownload.Clear();
-            foreach (DownloadableAsset da in vd)
+            foreach (DownloadableAsset da in serverAssets)
             {
                 if (da.HasBeenWithdrawn() || da.SupportsCurrentVersion() == false)
                 {
