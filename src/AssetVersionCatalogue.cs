@@ -762,14 +762,14 @@ public class AssetVersionCatalogue : Fenlera.Singleton<AssetVersionCatalogue>, L
             SaveAssetList();
         }
 
-        bool didLoad = true;
+        bool callbackResult = true;
         Func<DownloadableAsset, bool> callback = null;
         m_assetRemovedCallBackDictionary.TryGetValue(asset.FileIdentifier, out callback);
 
         if (callback != null)
         {
             // The removed callback's result is not used.
-            didLoad = callback(asset);
+            callbackResult = callback(asset);
         }
 
         if (OnAnyNewData != null && callNewData)
