@@ -16,7 +16,7 @@ public class AttributionSender : Fenlera.Singleton<AttributionSender>
 		Fenlera.Singleton<IAPOffers>.Instance.OnSuccessfulPurchaseMade += OnPurchase;
 	}
 
-	private void OnPurchase(IAPOfferType arg1, IAPReceiptData arg2)
+	private void OnPurchase(IAPOfferType offer, IAPReceiptData receipt)
 	{
 		Fenlera.Singleton<AttributionManager>.Instance.PostUniqueEvent(m_onSpendEvent);
 	}
