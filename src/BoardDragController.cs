@@ -109,8 +109,8 @@ public class BoardDragController : BaseDragController, IDragSession {
 			// fast swipe passes over slots.
 			if (draggable.GetVelocity().magnitude < maxBoardSnapSpeed) {
 				Vector3 pointOfPlane;
-				BoardTileSlot nearestEmptyTile = boardTilePlacement.RaycastForEmptyTileSlot(ray, out pointOfPlane);
-				if (nearestEmptyTile != null && tileDragListener.CanPlaceTile(nearestEmptyTile)) {
+				BoardTileSlot nearestEmptySlot = boardTilePlacement.RaycastForEmptyTileSlot(ray, out pointOfPlane);
+				if (nearestEmptySlot != null && tileDragListener.CanPlaceTile(nearestEmptySlot)) {
 					draggable.ChangeController(this);
 				}
 			}
