@@ -21,7 +21,7 @@ public class AnimatableScreenspaceGlow : MonoBehaviour {
 		if(m_prevDistance != distance || glowColor != m_prevGlowColor) {
 			// Scales authored pixel values to the current screen: a 1280 wide screen with
 			// screenWidth 640 doubles them.
-			float assetPixelsToScreenPixelsMultiplier = (float)Screen.width / screenWidth;
+			float assetPixelsToScreenPixelsMultiplier = Screen.width / screenWidth;
 			Material material = m_meshRenderer.material;
 			material.SetFloat("_EffectDistance",
 				distance * assetPixelsToScreenPixelsMultiplier / 1000f * (distance * assetPixelsToScreenPixelsMultiplier / 1000f)
