@@ -57,8 +57,8 @@ public class AnalyticsManager : Fenlera.Singleton<AnalyticsManager>
             int totalBoards =0;
             for(int w =0; w<worldIndex;w++){
                 WorldData wd2 = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData().GetWorldData(w);
-                int _noRoom =  wd2.GetNumberOfRooms();
-                for(int r =0;r<_noRoom;r++){
+                int roomCount =  wd2.GetNumberOfRooms();
+                for(int r =0;r<roomCount;r++){
                     RoomData rd2 = wd2.GetRoomData(r);
                     totalBoards+=rd2.NumberOfBoards;
                 }
@@ -103,8 +103,8 @@ public class AnalyticsManager : Fenlera.Singleton<AnalyticsManager>
             int totalBoards =0;
             for(int w =0; w<worldIndex;w++){
                 WorldData wd2 = Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData().GetWorldData(w);
-                int _noRoom =  wd2.GetNumberOfRooms();
-                for(int r =0;r<_noRoom;r++){
+                int roomCount =  wd2.GetNumberOfRooms();
+                for(int r =0;r<roomCount;r++){
                     RoomData rd2 = wd2.GetRoomData(r);
                     totalBoards+=rd2.NumberOfBoards;
                 }
@@ -138,8 +138,8 @@ public class AnalyticsManager : Fenlera.Singleton<AnalyticsManager>
             int totalBoards =0;
             for(int w =0; w<worldIndex;w++){
                 WorldData wd2 = sdm.GetWorldData(w);
-                int _noRoom =  wd2.GetNumberOfRooms();
-                for(int r =0;r<_noRoom;r++){
+                int roomCount =  wd2.GetNumberOfRooms();
+                for(int r =0;r<roomCount;r++){
                     RoomData rd2 = wd2.GetRoomData(r);
                     totalBoards+=rd2.NumberOfBoards;
                 }
