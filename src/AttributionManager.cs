@@ -18,9 +18,9 @@ public class AttributionManager : Fenlera.Singleton<AttributionManager>
 
     public AttributionEvent EventForName(string name)
     {
-        foreach ( var aae in m_events ) {
-            if ( aae.Name == name ) {
-                return aae;
+        foreach ( var attributionEvent in m_events ) {
+            if ( attributionEvent.Name == name ) {
+                return attributionEvent;
             }
         }
 
@@ -36,15 +36,15 @@ public class AttributionManager : Fenlera.Singleton<AttributionManager>
         }
     }
 
-    public void PostUniqueEvent(AttributionEvent aae)
+    public void PostUniqueEvent(AttributionEvent attributionEvent)
     {
-        if ( aae != null ) {
+        if ( attributionEvent != null ) {
             // Check if we've already sent it.
-            if ( PlayerPrefsWrapper.GetInt("Attribution_" + aae.Name) == 0 ) {
-                DebugLog.Log("[AdjustAttribution] Posting Unique Event - " + aae.Name);
-                Adjust.trackEvent(aae.GetEvent());
+            if ( PlayerPrefsWrapper.GetInt("Attribution_" + attributionEvent.Name) == 0 ) {
+                DebugLog.Log("[AdjustAttribution] Posting Unique Event - " + attributionEvent.Name);
+                Adjust.trackEvent(attributionEvent.GetEvent());
 
-                PlayerPrefsWrapper.SetInt("Attribution_" + aae.Name, 1);
+                PlayerPrefsWrapper.SetInt("Attribution_" + attributionEvent.Name, 1);
                 PlayerPrefsWrapper.Save();
             }
         } else {
