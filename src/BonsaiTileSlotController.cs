@@ -143,32 +143,28 @@ public class BonsaiTileSlotController : MonoBehaviour
 
 	private float GetPercentageFinished()
 	{
-		float num;
-		long num2;
-
-		num = 0f;
+		float progress = 0f;
 		if (this.m_tileData != null)
 		{
 			// Timestamp is the finish time, so growth started at Timestamp − growth. Elapsed is
 			// now + DetractedTime − start. Example: a 4 h growth with 1 h passed and 30 min
 			// detracted gives 1.5/4 = 0.375.
-			num2 = DateTime.UtcNow.Ticks + this.m_tileData.DetractedTime - (this.m_tileData.Timestamp - this.m_ticksForGrowth);
-			num = (float)num2 / (float)this.m_ticksForGrowth;
+			long elapsedTicks = DateTime.UtcNow.Ticks + this.m_tileData.DetractedTime - (this.m_tileData.Timestamp - this.m_ticksForGrowth);
+			progress = (float)elapsedTicks / this.m_ticksForGrowth;
 		}
-		return Mathf.Clamp01(num);
+		return Mathf.Clamp01(progress);
 	}
 
 	private void UpdateTimerText()
 	{
 		if (this.m_tileData != null && this.m_tileGrowing && this.m_showTimer)
 		{
-			long num = DateTime.UtcNow.Ticks + this.m_tileData.DetractedTime - (this.m_tileData.Timestamp - this.m_ticksForGrowth);
-			if (num >= 0)
+			long elapsedTicks = DateTime.UtcNow.Ticks + this.m_tileData.DetractedTime - (this.m_tileData.Timestamp - this.m_ticksForGrowth);
+			if (elapsedTicks >= 0)
 			{
-				DateTime dateTime;
 				// Shows the remaining time (growth − elapsed) as mm:ss. Hours are dropped, so 1 h
 				// 05 min shows as 05:00.
-				dateTime = DateTime.FromBinary(this.m_ticksForGrowth - num);
+				DateTime dateTime = DateTime.FromBinary(this.m_ticksForGrowth - elapsedTicks);
 				this.m_timerTextMesh.text = dateTime.ToString("mm:ss");
 				if (!((Component)this.m_timerTextMesh).gameObject.activeSelf)
 				{
