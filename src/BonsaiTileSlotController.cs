@@ -98,7 +98,7 @@ public class BonsaiTileSlotController : MonoBehaviour
 		else
 		{
 			this.m_tileGrowing = false;
-			((Component)this.m_flowerTransform).gameObject.SetActive(false);
+			this.m_flowerTransform.gameObject.SetActive(false);
 			this.m_dragSession.SetupWithTileData(tileData);
 		}
 	}
@@ -129,7 +129,7 @@ public class BonsaiTileSlotController : MonoBehaviour
 		// Reloads the same slot id, so after a pick the slot shows whatever growing tile the save
 		// data now holds for it.
 		this.SetupWithSlotId(this.m_slotId);
-		((Component)this.m_flowerTransform).gameObject.SetActive(true);
+		this.m_flowerTransform.gameObject.SetActive(true);
 		this.m_animation.Play("TileSlotFlowerAppear");
 		if (this.OnTilePicked != null)
 		{
@@ -166,31 +166,29 @@ public class BonsaiTileSlotController : MonoBehaviour
 				// 05 min shows as 05:00.
 				DateTime dateTime = DateTime.FromBinary(this.m_ticksForGrowth - elapsedTicks);
 				this.m_timerTextMesh.text = dateTime.ToString("mm:ss");
-				if (!((Component)this.m_timerTextMesh).gameObject.activeSelf)
+				if (!this.m_timerTextMesh.gameObject.activeSelf)
 				{
-					((Component)this.m_timerTextMesh).gameObject.SetActive(true);
+					this.m_timerTextMesh.gameObject.SetActive(true);
 				}
 			}
-			else if (((Component)this.m_timerTextMesh).gameObject.activeSelf)
+			else if (this.m_timerTextMesh.gameObject.activeSelf)
 			{
-				((Component)this.m_timerTextMesh).gameObject.SetActive(false);
+				this.m_timerTextMesh.gameObject.SetActive(false);
 			}
 		}
-		else if (((Component)this.m_timerTextMesh).gameObject.activeSelf)
+		else if (this.m_timerTextMesh.gameObject.activeSelf)
 		{
-			((Component)this.m_timerTextMesh).gameObject.SetActive(false);
+			this.m_timerTextMesh.gameObject.SetActive(false);
 		}
 	}
 
 	private void SetFlowerToProgress(float progress)
 	{
-		MeshRenderer[] array;
 		// Scale runs from 0.4 at 0 % to 0.5 at 100 %. The cutoff runs from 1 down to 0.
 		this.m_flowerTransform.localScale = Vector3.one * (0.4f + progress * 0.1f);
-		array = this.m_meshRenderers;
-		foreach (MeshRenderer meshRenderer in array)
+		foreach (MeshRenderer meshRenderer in this.m_meshRenderers)
 		{
-			((Renderer)meshRenderer).material.SetFloat("_CutoffLevel", 1f - progress);
+			meshRenderer.material.SetFloat("_CutoffLevel", 1f - progress);
 		}
 	}
 
@@ -210,14 +208,13 @@ public class BonsaiTileSlotController : MonoBehaviour
 		yield return new WaitForSeconds(1f);
 		while (this.m_showHint)
 		{
-			HintHand instance;
-			instance = Singleton<HintHand>.Instance;
-			instance.ResetAnimation();
+			HintHand hintHand = Singleton<HintHand>.Instance;
+			hintHand.ResetAnimation();
 			yield return null;
 
-			instance.Show(((Component)this.m_dragSession).transform, Vector3.zero);
-			((Component)Singleton<HintHand>.Instance).transform.rotation = Quaternion.Euler(-80f, 0f, 0f);
-			instance.Hide();
+			hintHand.Show(this.m_dragSession.transform, Vector3.zero);
+			Singleton<HintHand>.Instance.transform.rotation = Quaternion.Euler(-80f, 0f, 0f);
+			hintHand.Hide();
 			while (Singleton<HintHand>.Instance.IsShowing())
 			{
 				yield return null;
