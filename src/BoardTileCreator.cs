@@ -74,15 +74,15 @@ public class BoardTileCreator : MonoBehaviour {
             while(tilesInSequence.Count > 1) {
                 // Random.Range with ints excludes the maximum, so the word length is 3 to 5,
                 // capped below the chain length. For example, a chain of 7 gives 3, 4 or 5.
-                int index = UnityEngine.Random.Range(3, Mathf.Min(6, tilesInSequence.Count));
+                int wordLength = UnityEngine.Random.Range(3, Mathf.Min(6, tilesInSequence.Count));
 
                 // Chains shorter than 5 take one word for the whole chain; a chain of 4 uses a
                 // 4-letter word.
                 if(tilesInSequence.Count < 5) {
-                    index = tilesInSequence.Count;
+                    wordLength = tilesInSequence.Count;
                 }
                 
-                string word = Singleton<Board>.Instance.GetRandomWord(index);
+                string word = Singleton<Board>.Instance.GetRandomWord(wordLength);
 
                 for(int i = 0; i < word.Length; i++) {
                     tilesInSequence[i].SetLetter(word[i]);
