@@ -355,14 +355,14 @@ public class BoardTilePlacement : MonoBehaviour
     {
         TileController[] tc = new TileController[m_height * m_width];
 
-        for (int height = 0; height < m_depth; height++)
+        for (int z = 0; z < m_depth; z++)
         {
             for (int y = 0; y < m_height; y++)
             {
                 for (int x = 0; x < m_width; x++)
                 {
                     int index = y * m_width + x;
-                    var tileController = GetTileController(x, y, height);
+                    var tileController = GetTileController(x, y, z);
                     if (tc[index] == null && tileController != null)
                     {
                         // Only tiles whose letter is '-' count. Each column keeps the one with the
@@ -380,17 +380,15 @@ public class BoardTilePlacement : MonoBehaviour
 
     public BoardTileSlot RaycastForEmptyTileSlot(Ray ray, out Vector3 intersectPointLocal)
     {
-        BoardTileSlot boardPosition = null;
+        BoardTileSlot emptySlot = null;
         intersectPointLocal = Vector3.zero;
 
-        Plane mPlane;        
-        
         // Intersects at the plane of layer 0, the highest layer, and then resolves the column at
         // that point.
-        mPlane = GetPlaneForDepth(0);
+        Plane plane = GetPlaneForDepth(0);
 
         float enter;
-        if (mPlane.Raycast(ray, out enter))
+        if (plane.Raycast(ray, out enter))
         {
             Vector3 intersectPoint = ray.GetPoint(enter);
             Vector3 localPoint = m_tileTransformParent.transform.InverseTransformPoint(intersectPoint);
@@ -401,19 +399,19 @@ public class BoardTilePlacement : MonoBehaviour
             {
                 if (bp.GetTile() == null)
                 {
-                    boardPosition = bp;
+                    emptySlot = bp;
                     intersectPointLocal = localPoint;
                 }
                 // Moves down the column from layer 1 and keeps the deepest empty slot before the
                 // first occupied one. This lets a drop fall to rest on existing tiles.
                 for (int zPosition = 1; zPosition < m_depth; ++zPosition)
                 {
-                    BoardTileSlot bp1 = GetTileSlot((int)bp.GetBoardPosition().x, (int)bp.GetBoardPosition().y, zPosition);
-                    if (bp1 != null)
+                    BoardTileSlot lowerSlot = GetTileSlot((int)bp.GetBoardPosition().x, (int)bp.GetBoardPosition().y, zPosition);
+                    if (lowerSlot != null)
                     {
-                        if (bp1.GetTile() == null)
+                        if (lowerSlot.GetTile() == null)
                         {
-                            boardPosition = bp1;
+                            emptySlot = lowerSlot;
                             intersectPointLocal = localPoint;
                         }
                         else
@@ -424,7 +422,7 @@ public class BoardTilePlacement : MonoBehaviour
                 }
             }
         }
-        return boardPosition;
+        return emptySlot;
     }
 
     public TileController RaycastForTile(Ray ray, out Vector3 intersectPointLocal)
@@ -473,7 +471,7 @@ public class BoardTilePlacement : MonoBehaviour
     public List<BoardTileSlot> ViablePlacementsAroundTile(TileController tile) 
     {
         Vector3 bp = tile.tileData.GetBoardPosition();
-        List<BoardTileSlot> outt = new List<BoardTileSlot>();
+        List<BoardTileSlot> placements = new List<BoardTileSlot>();
 
         for (int x = (int)bp.x-1; x <= bp.x + 1; x++)
         {
@@ -505,11 +503,11 @@ public class BoardTilePlacement : MonoBehaviour
                                 // glyph columns go to the back here.
                                 if (!pushCol)
                                 {
-                                    outt.Insert(0, t);
+                                    placements.Insert(0, t);
                                 }
                                 else
                                 {                                   
-                                    outt.Add(t);
+                                    placements.Add(t);
                                 }
                                 break;
                             }
@@ -520,7 +518,7 @@ public class BoardTilePlacement : MonoBehaviour
             }
         }
 
-        return outt;
+        return placements;
     }
 
     public List<TileController> GetNeighbouringTilesGlyphBias(Vector3 position, bool includeMiddle = false, bool checkHeight = false)
