@@ -295,16 +295,16 @@ public class BoardTilePlacement : MonoBehaviour
 
     public List<TileController> GetTopTilesGlyphBias()
     {
-        List<TileController> tc = new List<TileController>();
+        List<TileController> topTiles = new List<TileController>();
         for(int y = 0;y < m_height; y++)
         {
             for(int x = 0; x < m_width; x++)
             {
                 bool pushCol = false;
-                TileController test = GetTileController(x, y, m_depth - 1);
+                TileController bottomTile = GetTileController(x, y, m_depth - 1);
                 // Columns whose bottom tile is a glyph tile go to the front of the list, so their
                 // top tiles come first.
-                if(test != null && test.tileData.Type == TileType.GlyphTile)
+                if(bottomTile != null && bottomTile.tileData.Type == TileType.GlyphTile)
                 {
                     pushCol = true;
                 }
@@ -315,23 +315,23 @@ public class BoardTilePlacement : MonoBehaviour
                     {
                         if (pushCol)
                         {                           
-                            tc.Insert(0, t);
+                            topTiles.Insert(0, t);
                         }
                         else
                         {
-                            tc.Add(t);
+                            topTiles.Add(t);
                         }
                         break;
                     }
                 }
             }
         }
-        return tc;
+        return topTiles;
     }
 
     public List<TileController> GetTopTiles()
     {
-        TileController[] tc = new TileController[m_width * m_height];
+        TileController[] topTiles = new TileController[m_width * m_height];
 
         for (int y = 0; y < m_height; y++)
         {
@@ -340,20 +340,20 @@ public class BoardTilePlacement : MonoBehaviour
                 for (int z = 0; z < m_depth; z++)
                 {
                     int index = y * m_width + x;
-                    if (tc[index] == null)
+                    if (topTiles[index] == null)
                     {
-                        tc[index] = GetTileController(x, y, z);
+                        topTiles[index] = GetTileController(x, y, z);
                     }          
                 }
             }
         }
         // Each column keeps the first tile it meets from z = 0, which is its top tile.
-        return tc.Where (t=>t != null).ToList();
+        return topTiles.Where (t=>t != null).ToList();
     }
 
     public List<TileController> GetLowestUnpopulatedTiles()
     {
-        TileController[] tc = new TileController[m_height * m_width];
+        TileController[] unpopulatedTiles = new TileController[m_height * m_width];
 
         for (int z = 0; z < m_depth; z++)
         {
@@ -363,19 +363,19 @@ public class BoardTilePlacement : MonoBehaviour
                 {
                     int index = y * m_width + x;
                     var tileController = GetTileController(x, y, z);
-                    if (tc[index] == null && tileController != null)
+                    if (unpopulatedTiles[index] == null && tileController != null)
                     {
                         // Only tiles whose letter is '-' count. Each column keeps the one with the
                         // smallest z.
                         if (tileController.tileData.Letter == '-')
                         {
-                            tc[index] = tileController;
+                            unpopulatedTiles[index] = tileController;
                         }
                     }
                 }
             }
         }
-        return tc.Where(t => t != null).ToList();
+        return unpopulatedTiles.Where(t => t != null).ToList();
     }
 
     public BoardTileSlot RaycastForEmptyTileSlot(Ray ray, out Vector3 intersectPointLocal)
@@ -482,8 +482,8 @@ public class BoardTilePlacement : MonoBehaviour
                     if (x != bp.x || y != bp.y)
                     {
                         bool pushCol = false;
-                        TileController test = GetTileController(x, y, m_depth - 1);
-                        if (test != null && test.tileData.Type == TileType.GlyphTile)
+                        TileController bottomTile = GetTileController(x, y, m_depth - 1);
+                        if (bottomTile != null && bottomTile.tileData.Type == TileType.GlyphTile)
                         {
                             pushCol = true;
                         }
@@ -534,8 +534,8 @@ public class BoardTilePlacement : MonoBehaviour
                     if (x != position.x || y != position.y || includeMiddle)
                     {
                         bool pushCol = false;
-                        TileController test = GetTileController(x, y, m_depth - 1);
-                        if (test != null && test.tileData.Type == TileType.GlyphTile)
+                        TileController bottomTile = GetTileController(x, y, m_depth - 1);
+                        if (bottomTile != null && bottomTile.tileData.Type == TileType.GlyphTile)
                         {
                             pushCol = true;
                         }
