@@ -166,7 +166,7 @@ public class BonsaiModelGenerator : MonoBehaviour
                 newSlotPosition = Quaternion.Euler(0, 0, randomAngle) * Vector3.left * randomDistanceFromCenter;
             }
             var tileSlot = m_bonsaiData.AddTileSlot(leastDenseBranch.branchIndex, newSlotPosition);
-            var slotInstance = GetTileSlotInstance(tileSlot);
+            GetTileSlotInstance(tileSlot);
             return tileSlot.slotId;
         }
         // Returns 0 when no branch qualifies, so callers cannot tell that case from a slot whose
@@ -189,10 +189,10 @@ public class BonsaiModelGenerator : MonoBehaviour
                 continue;
             }
             BranchInstanceController slotParent = m_branchControllers[slot.branchIndex];
-            foreach (BonsaiTileSlot slot2 in m_bonsaiData.tileSlots)
+            foreach (BonsaiTileSlot otherSlot in m_bonsaiData.tileSlots)
             {
-                BranchInstanceController slot2Parent = m_branchControllers[slot2.branchIndex];
-                Vector3 slotDistance = slot2.positionInPlane + slot2Parent.PositionOnPlane() - (slot.positionInPlane + slotParent.PositionOnPlane());
+                BranchInstanceController otherSlotParent = m_branchControllers[otherSlot.branchIndex];
+                Vector3 slotDistance = otherSlot.positionInPlane + otherSlotParent.PositionOnPlane() - (slot.positionInPlane + slotParent.PositionOnPlane());
                 if (slotDistance.sqrMagnitude < (tileSlotBoundingRadius * tileSlotBoundingRadius))
                 {
                     // The push scales with frame time and is capped, e.g. distance 0.4, force 0.1,
@@ -200,7 +200,7 @@ public class BonsaiModelGenerator : MonoBehaviour
                     Vector3 deltaDistance = Vector3.ClampMagnitude(slotDistance * tileSlotAvoidForce * Time.deltaTime, maxTileSlotAvoidDistance);
                     slot.positionInPlane -= deltaDistance;
                     // A slot that gets crowded is woken so it also moves on the next update.
-                    slot2.awake = true;
+                    otherSlot.awake = true;
                 }
             }
 
@@ -314,10 +314,10 @@ public class BonsaiModelGenerator : MonoBehaviour
             // Zero foliage returns 1000 so the branch never wins the least-dense search.
             return 1000f;
         }
-        Vector3 pos1 = branchInstance.PositionOnPlane();
+        Vector3 branchPosition = branchInstance.PositionOnPlane();
         foreach (var tileSlot in m_bonsaiData.tileSlots) {
             BranchInstanceController slotParent = m_branchControllers[tileSlot.branchIndex];
-            if (Vector3.Distance(pos1, tileSlot.positionInPlane + slotParent.PositionOnPlane()) <= radius) {
+            if (Vector3.Distance(branchPosition, tileSlot.positionInPlane + slotParent.PositionOnPlane()) <= radius) {
                 tileSlotCount += 1;
             } 
         }
