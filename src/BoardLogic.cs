@@ -729,7 +729,7 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
     public TileController[] PossibleMoveWithTile(TileController addedTile, int minMoveLength, int maxMoveLength)
     {
 
-        int count = 0;
+        int wordLength = 0;
 		TileController[] tileSequence = new TileController[maxMoveLength+1];
 
         StringBuilder stringBuilder = new StringBuilder(maxMoveLength);
@@ -737,12 +737,12 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
         foreach (TileController topTile in topTilesGlyphBias)
         {
             tileSequence[0] = topTile;
-            count = RecursiveFindMoveWithTile(ref tileSequence, addedTile, 0, minMoveLength, maxMoveLength, stringBuilder, false, false);
+            wordLength = RecursiveFindMoveWithTile(ref tileSequence, addedTile, 0, minMoveLength, maxMoveLength, stringBuilder, false, false);
 
-            if (count > 0)
+            if (wordLength > 0)
             {
-                // count is the word's tile count, so the array keeps exactly the word's tiles.
-                System.Array.Resize(ref tileSequence, count);
+                // wordLength is the word's tile count, so the array keeps exactly the word's tiles.
+                System.Array.Resize(ref tileSequence, wordLength);
                 return tileSequence;
             }
         }
