@@ -63,10 +63,10 @@ public class BoardTileCreator : MonoBehaviour {
     /// letters. Runs until GetLowestUnpopulatedTiles returns nothing.
     /// </summary>
     public List<TileController> PopulateWithLetters() {
-        List<TileController> lowestOpenChains = m_tilePlacement.GetLowestUnpopulatedTiles();
+        List<TileController> lowestUnpopulatedTiles = m_tilePlacement.GetLowestUnpopulatedTiles();
         List<TileController> populatedTiles = new List<TileController>();
-        while (lowestOpenChains.Count > 0) {
-            TileController tileController = lowestOpenChains[lowestOpenChains.Count-1];
+        while (lowestUnpopulatedTiles.Count > 0) {
+            TileController tileController = lowestUnpopulatedTiles[lowestUnpopulatedTiles.Count-1];
 
             List<TileController> tilesInSequence = new List<TileController>();
             GetUnpopulatedChain(tileController, tilesInSequence);
@@ -97,7 +97,7 @@ public class BoardTileCreator : MonoBehaviour {
                 populatedTiles.Add(tc);
             }
 
-            lowestOpenChains = m_tilePlacement.GetLowestUnpopulatedTiles();
+            lowestUnpopulatedTiles = m_tilePlacement.GetLowestUnpopulatedTiles();
         }
 
         return populatedTiles;
