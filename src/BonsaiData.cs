@@ -178,17 +178,17 @@ public class BonsaiData
     /// </summary>
     public BonsaiTileSlot AddTileSlot( int branchIndex , Vector3 positionOnPlane )
     {
-        BonsaiTileSlot newTile = new BonsaiTileSlot();
-        newTile.branchIndex = branchIndex;
-        newTile.slotId = 0;
-        newTile.positionInPlane = positionOnPlane;
+        BonsaiTileSlot newSlot = new BonsaiTileSlot();
+        newSlot.branchIndex = branchIndex;
+        newSlot.slotId = 0;
+        newSlot.positionInPlane = positionOnPlane;
         if( tileSlots.Count > 0 )
         {
-            newTile.slotId = tileSlots[ tileSlots.Count - 1 ].slotId + 1;
+            newSlot.slotId = tileSlots[ tileSlots.Count - 1 ].slotId + 1;
         }
 
-        tileSlots.Add( newTile );
-        return newTile;
+        tileSlots.Add( newSlot );
+        return newSlot;
     }
 
     /// <summary>
