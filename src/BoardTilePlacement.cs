@@ -463,9 +463,7 @@ public class BoardTilePlacement : MonoBehaviour
     {
         Vector3 boardPosition = LocalToBoardSpace(localPoint);
 
-        var bp = GetTileSlot((int)boardPosition.x, (int)boardPosition.y, (int)boardPosition.z);
-
-        return bp;
+        return GetTileSlot((int)boardPosition.x, (int)boardPosition.y, (int)boardPosition.z);
     }
 
     public List<BoardTileSlot> ViablePlacementsAroundTile(TileController tile) 
