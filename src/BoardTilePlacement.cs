@@ -295,16 +295,16 @@ public class BoardTilePlacement : MonoBehaviour
 
     public List<TileController> GetTopTilesGlyphBias()
     {
-        List<TileController> tc = new List<TileController>();
+        List<TileController> topTiles = new List<TileController>();
         for(int y = 0;y < m_height; y++)
         {
             for(int x = 0; x < m_width; x++)
             {
                 bool pushCol = false;
-                TileController test = GetTileController(x, y, m_depth - 1);
+                TileController bottomTile = GetTileController(x, y, m_depth - 1);
                 // Columns whose bottom tile is a glyph tile go to the front of the list, so their
                 // top tiles come first.
-                if(test != null && test.tileData.Type == TileType.GlyphTile)
+                if(bottomTile != null && bottomTile.tileData.Type == TileType.GlyphTile)
                 {
                     pushCol = true;
                 }
@@ -315,23 +315,23 @@ public class BoardTilePlacement : MonoBehaviour
                     {
                         if (pushCol)
                         {                           
-                            tc.Insert(0, t);
+                            topTiles.Insert(0, t);
                         }
                         else
                         {
-                            tc.Add(t);
+                            topTiles.Add(t);
                         }
                         break;
                     }
                 }
             }
         }
-        return tc;
+        return topTiles;
     }
 
     public List<TileController> GetTopTiles()
     {
-        TileController[] tc = new TileController[m_width * m_height];
+        TileController[] topTiles = new TileController[m_width * m_height];
 
         for (int y = 0; y < m_height; y++)
         {
@@ -340,57 +340,55 @@ public class BoardTilePlacement : MonoBehaviour
                 for (int z = 0; z < m_depth; z++)
                 {
                     int index = y * m_width + x;
-                    if (tc[index] == null)
+                    if (topTiles[index] == null)
                     {
-                        tc[index] = GetTileController(x, y, z);
+                        topTiles[index] = GetTileController(x, y, z);
                     }          
                 }
             }
         }
         // Each column keeps the first tile it meets from z = 0, which is its top tile.
-        return tc.Where (t=>t != null).ToList();
+        return topTiles.Where (t=>t != null).ToList();
     }
 
     public List<TileController> GetLowestUnpopulatedTiles()
     {
-        TileController[] tc = new TileController[m_height * m_width];
+        TileController[] unpopulatedTiles = new TileController[m_height * m_width];
 
-        for (int height = 0; height < m_depth; height++)
+        for (int z = 0; z < m_depth; z++)
         {
             for (int y = 0; y < m_height; y++)
             {
                 for (int x = 0; x < m_width; x++)
                 {
                     int index = y * m_width + x;
-                    var tileController = GetTileController(x, y, height);
-                    if (tc[index] == null && tileController != null)
+                    var tileController = GetTileController(x, y, z);
+                    if (unpopulatedTiles[index] == null && tileController != null)
                     {
                         // Only tiles whose letter is '-' count. Each column keeps the one with the
                         // smallest z.
                         if (tileController.tileData.Letter == '-')
                         {
-                            tc[index] = tileController;
+                            unpopulatedTiles[index] = tileController;
                         }
                     }
                 }
             }
         }
-        return tc.Where(t => t != null).ToList();
+        return unpopulatedTiles.Where(t => t != null).ToList();
     }
 
     public BoardTileSlot RaycastForEmptyTileSlot(Ray ray, out Vector3 intersectPointLocal)
     {
-        BoardTileSlot boardPosition = null;
+        BoardTileSlot emptySlot = null;
         intersectPointLocal = Vector3.zero;
 
-        Plane mPlane;        
-        
         // Intersects at the plane of layer 0, the highest layer, and then resolves the column at
         // that point.
-        mPlane = GetPlaneForDepth(0);
+        Plane plane = GetPlaneForDepth(0);
 
         float enter;
-        if (mPlane.Raycast(ray, out enter))
+        if (plane.Raycast(ray, out enter))
         {
             Vector3 intersectPoint = ray.GetPoint(enter);
             Vector3 localPoint = m_tileTransformParent.transform.InverseTransformPoint(intersectPoint);
@@ -401,19 +399,19 @@ public class BoardTilePlacement : MonoBehaviour
             {
                 if (bp.GetTile() == null)
                 {
-                    boardPosition = bp;
+                    emptySlot = bp;
                     intersectPointLocal = localPoint;
                 }
                 // Moves down the column from layer 1 and keeps the deepest empty slot before the
                 // first occupied one. This lets a drop fall to rest on existing tiles.
                 for (int zPosition = 1; zPosition < m_depth; ++zPosition)
                 {
-                    BoardTileSlot bp1 = GetTileSlot((int)bp.GetBoardPosition().x, (int)bp.GetBoardPosition().y, zPosition);
-                    if (bp1 != null)
+                    BoardTileSlot lowerSlot = GetTileSlot((int)bp.GetBoardPosition().x, (int)bp.GetBoardPosition().y, zPosition);
+                    if (lowerSlot != null)
                     {
-                        if (bp1.GetTile() == null)
+                        if (lowerSlot.GetTile() == null)
                         {
-                            boardPosition = bp1;
+                            emptySlot = lowerSlot;
                             intersectPointLocal = localPoint;
                         }
                         else
@@ -424,7 +422,7 @@ public class BoardTilePlacement : MonoBehaviour
                 }
             }
         }
-        return boardPosition;
+        return emptySlot;
     }
 
     public TileController RaycastForTile(Ray ray, out Vector3 intersectPointLocal)
@@ -465,15 +463,13 @@ public class BoardTilePlacement : MonoBehaviour
     {
         Vector3 boardPosition = LocalToBoardSpace(localPoint);
 
-        var bp = GetTileSlot((int)boardPosition.x, (int)boardPosition.y, (int)boardPosition.z);
-
-        return bp;
+        return GetTileSlot((int)boardPosition.x, (int)boardPosition.y, (int)boardPosition.z);
     }
 
     public List<BoardTileSlot> ViablePlacementsAroundTile(TileController tile) 
     {
         Vector3 bp = tile.tileData.GetBoardPosition();
-        List<BoardTileSlot> outt = new List<BoardTileSlot>();
+        List<BoardTileSlot> placements = new List<BoardTileSlot>();
 
         for (int x = (int)bp.x-1; x <= bp.x + 1; x++)
         {
@@ -484,8 +480,8 @@ public class BoardTilePlacement : MonoBehaviour
                     if (x != bp.x || y != bp.y)
                     {
                         bool pushCol = false;
-                        TileController test = GetTileController(x, y, m_depth - 1);
-                        if (test != null && test.tileData.Type == TileType.GlyphTile)
+                        TileController bottomTile = GetTileController(x, y, m_depth - 1);
+                        if (bottomTile != null && bottomTile.tileData.Type == TileType.GlyphTile)
                         {
                             pushCol = true;
                         }
@@ -505,11 +501,11 @@ public class BoardTilePlacement : MonoBehaviour
                                 // glyph columns go to the back here.
                                 if (!pushCol)
                                 {
-                                    outt.Insert(0, t);
+                                    placements.Insert(0, t);
                                 }
                                 else
                                 {                                   
-                                    outt.Add(t);
+                                    placements.Add(t);
                                 }
                                 break;
                             }
@@ -520,7 +516,7 @@ public class BoardTilePlacement : MonoBehaviour
             }
         }
 
-        return outt;
+        return placements;
     }
 
     public List<TileController> GetNeighbouringTilesGlyphBias(Vector3 position, bool includeMiddle = false, bool checkHeight = false)
@@ -536,8 +532,8 @@ public class BoardTilePlacement : MonoBehaviour
                     if (x != position.x || y != position.y || includeMiddle)
                     {
                         bool pushCol = false;
-                        TileController test = GetTileController(x, y, m_depth - 1);
-                        if (test != null && test.tileData.Type == TileType.GlyphTile)
+                        TileController bottomTile = GetTileController(x, y, m_depth - 1);
+                        if (bottomTile != null && bottomTile.tileData.Type == TileType.GlyphTile)
                         {
                             pushCol = true;
                         }
