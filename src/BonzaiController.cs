@@ -108,32 +108,26 @@ public class BonzaiController : MonoBehaviour
 	{
 		if (!this.m_generated && Singleton<SystemLoader>.Instance.IsInitialised())
 		{
-			double num;
-
 			// Water defaults to 3 % of the reward time per drop, and to a 0.25 h reward time when
 			// NEXT_REWARD_HOURS is absent (0.03 × 0.25 h = 27 s). With 4 h configured, a drop
 			// removes 0.12 h (7.2 min).
-			num = 0.029999999329447746;
-			float? configurationFloat;
-			float valueOrDefault;
+			double timePercentPerWater = 0.03f;
+			float rewardHours;
 
-			configurationFloat = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("TIME_PERCENT_PER_WATER");
-			if (configurationFloat.HasValue)
+			float? configuredPercent = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("TIME_PERCENT_PER_WATER");
+			if (configuredPercent.HasValue)
 			{
-				num = configurationFloat.GetValueOrDefault();
+				timePercentPerWater = configuredPercent.GetValueOrDefault();
 			}
-			long num2;
+			long ticksPerWater = TimeSpan.FromHours(timePercentPerWater * 0.25).Ticks;
 
-			num2 = TimeSpan.FromHours(num * 0.25).Ticks;
-			float? nullable;
-
-			nullable = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS");
-			valueOrDefault = nullable.GetValueOrDefault();
-			if (nullable.HasValue)
+			float? configuredRewardHours = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS");
+			rewardHours = configuredRewardHours.GetValueOrDefault();
+			if (configuredRewardHours.HasValue)
 			{
-				num2 = TimeSpan.FromHours(num * (double)valueOrDefault).Ticks;
+				ticksPerWater = TimeSpan.FromHours(timePercentPerWater * rewardHours).Ticks;
 			}
-			this.m_ticksRemovedPerWater = num2;
+			this.m_ticksRemovedPerWater = ticksPerWater;
 			// Data must be set up before the slot list is built, and the list must exist before
 			// FillWithTiles indexes it.
 			this.SetupWithBonsaiData(Singleton<SaveDataManager>.Instance.GetSaveData().BonsaiTreeData);
