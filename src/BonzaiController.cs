@@ -141,17 +141,11 @@ public class BonzaiController : MonoBehaviour
 		}
 		if (UnityEngine.Input.GetMouseButton(0))
 		{
-			Camera main;
-			Ray ray;
-			
-			main = Camera.main;
-			ray = main.ScreenPointToRay(Input.mousePosition); 
+			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 			foreach (BonsaiTileSlotController tileSlot in this.tileSlots)
 			{
 				RaycastHit raycastHit;
-				TileSlotDragSession dragSession;
-				
-				dragSession = tileSlot.GetDragSession();
+				TileSlotDragSession dragSession = tileSlot.GetDragSession();
 				// Raycasts against this box collider alone, so other colliders never block the
 				// pick-up. Every slot under the held pointer is picked up.
 				if (!dragSession.IsDragging() && dragSession.GetComponent<BoxCollider>().Raycast(ray, out raycastHit, float.MaxValue))
