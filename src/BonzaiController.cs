@@ -217,7 +217,7 @@ public class BonzaiController : MonoBehaviour
 		{
 			yield return null;
 		}
-		((Component)this.m_acornAnimation).gameObject.SetActive(false);
+		this.m_acornAnimation.gameObject.SetActive(false);
 	}
 
 	public void StopRain()
@@ -242,7 +242,7 @@ public class BonzaiController : MonoBehaviour
 		// Physics gets 0.1 s less than the flag wait, so it has settled before physicsEnabled
 		// drops.
 		this.m_modelGenerator.DisablePhysics(duration - 0.1f);
-		while ((double)t < 1.0)
+		while (t < 1.0)
 		{
 			t = t + Time.deltaTime / duration;
 			yield return null;
@@ -274,7 +274,7 @@ public class BonzaiController : MonoBehaviour
 			this.m_welcomeTextAlpha.Alpha = 1f - t;
 			yield return null;
 		}
-		((Component)this.m_welcomeTextAlpha).gameObject.SetActive(false);
+		this.m_welcomeTextAlpha.gameObject.SetActive(false);
 	}
 
 	public IEnumerator ShowWelcomeTextWithMessage(string message)
@@ -285,7 +285,7 @@ public class BonzaiController : MonoBehaviour
 		duration = 0.5f;
 		t = 0f;
 		this.m_welcomeTextAlpha.Alpha = 0f;
-		((Component)this.m_welcomeTextAlpha).gameObject.SetActive(true);
+		this.m_welcomeTextAlpha.gameObject.SetActive(true);
 		this.m_welcomeText.text = message;
 		while (t < 1f)
 		{
@@ -297,8 +297,8 @@ public class BonzaiController : MonoBehaviour
 
 	public IEnumerator PlayIntroSequence()
 	{
-		((Component)this.m_waterButton).gameObject.SetActive(false);
-		((Component)this.m_acornAnimation).gameObject.SetActive(true);
+		this.m_waterButton.gameObject.SetActive(false);
+		this.m_acornAnimation.gameObject.SetActive(true);
 		yield return new WaitForSeconds(2f);
 		yield return ShowWelcomeTextWithMessage("Mighty Oaks\ngrows from\nsmall acorns...");
 		yield return new WaitForSeconds(2f);
@@ -308,7 +308,7 @@ public class BonzaiController : MonoBehaviour
 			yield return null;
 		}
 		yield return new WaitForSeconds(0.5f);
-		((Component)this.m_waterButton).gameObject.SetActive(true);
+		this.m_waterButton.gameObject.SetActive(true);
 		this.m_waterButtonAnimation.Play();
 	}
 
@@ -410,7 +410,7 @@ public class BonzaiController : MonoBehaviour
 			if (m_bonsaiData.currentLevel == 1)
 			{
 				// Level 1 places its slots at about 45° and 225° (±10°). Other levels pass -1.
-				direction = UnityEngine.Random.Range(-10f, 10f) + 45f + (float)i * 180f;
+				direction = UnityEngine.Random.Range(-10f, 10f) + 45f + i * 180f;
 			}
 			int slotId = m_modelGenerator.AddNewTileSlot(direction);
 			GameObject slot = m_modelGenerator.GetSlotInstanceWithId(slotId);
