@@ -469,16 +469,13 @@ public class BonzaiController : MonoBehaviour
 
 	private void SpreadOutWaterOnGrowingTiles(float waterAmount)
 	{
-		int num;
-		float num2;
+		int growingCount = GrowingTileCount();
 
-		num = GrowingTileCount();
-		num2 = waterAmount;
 		// Every slot index gets the detracted time, whether or not its tile is still growing.
 		for (int i = 0; i < tileSlots.Count; i++)
 		{
 			TileData growingTile = Singleton<SaveDataManager>.Instance.GetSaveData().LocalInventory.GetGrowingTile(i);
-			growingTile.DetractedTime += (long)((double)num2 * m_ticksRemovedPerWater);
+			growingTile.DetractedTime += (long)(waterAmount * m_ticksRemovedPerWater);
 		}
 	}
 
