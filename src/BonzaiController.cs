@@ -433,10 +433,10 @@ public class BonzaiController : MonoBehaviour
 		UpdateTileSlotList();
 		if (m_bonsaiData.currentLevel == 2)
 		{
-			foreach (BonsaiTileSlotController slot2 in tileSlots)
+			foreach (BonsaiTileSlotController tileSlot in tileSlots)
 			{
-				slot2.FinsishGrowingTile();
-				slot2.SetTimerAllowed();
+				tileSlot.FinsishGrowingTile();
+				tileSlot.SetTimerAllowed();
 			}
 		}
 		// Retargets the simulator to the new next level.
@@ -481,15 +481,15 @@ public class BonzaiController : MonoBehaviour
 
 	public int GrowingTileCount()
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < tileSlots.Count; i++)
 		{
 			if (tileSlots[i].IsTileGrowing())
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public IEnumerator PickTilesIfAnyDone()
