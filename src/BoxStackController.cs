@@ -64,7 +64,7 @@ public class BoxStackController : MonoBehaviour {
 				// carries the real count. Each box gets a random yaw so the pile looks
 				// hand-stacked.
 				for (int i = 0; i < Mathf.Min (3, Mathf.Min (Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().PrevShownBoxes, Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen)); i++) {
-					GameObject boxGO = (GameObject)GameObject.Instantiate (m_boxPrefab);
+					GameObject boxGO = GameObject.Instantiate (m_boxPrefab);
 					boxGO.transform.parent = this.transform;
 					boxGO.transform.localScale = Vector3.one;
 					boxGO.transform.localRotation = Quaternion.Euler (0f, Random.Range (-40f, 40f), 0f);
@@ -93,7 +93,7 @@ public class BoxStackController : MonoBehaviour {
 			// Starts from the boxes already spawned, so only the missing ones up to three fly in,
 			// from four offsets up to their stack slot.
 			for (int i = m_boxes.Count; i < Mathf.Min (3, Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen); i++) {
-				GameObject boxGO = (GameObject)GameObject.Instantiate (m_boxPrefab);
+				GameObject boxGO = GameObject.Instantiate (m_boxPrefab);
 				boxGO.transform.parent = this.transform;
 				boxGO.transform.localScale = Vector3.one;
 				boxGO.transform.localPosition = m_boxOffset * 4;

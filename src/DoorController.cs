@@ -70,7 +70,7 @@ public class DoorController : Focusable, ITileDragListener {
         // One row of slots, one per letter of the unlock word.
         m_tilePlacement.InitialiseTileGrid(m_unlockWord.Length, 1, 1);
 		for(int i = 0; i < m_unlockWord.Length; i++){
-			GameObject slotObject = (GameObject) Instantiate(m_slotPrefab);
+			GameObject slotObject = Instantiate(m_slotPrefab);
 			slotObject.transform.parent = m_doorSlotParent;
 			slotObject.transform.localScale = Vector3.one;
 			// Centres the slots around zero: a four-letter word gives x = -1.5, -0.5, 0.5, 1.5.
