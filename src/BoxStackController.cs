@@ -63,7 +63,7 @@ public class BoxStackController : MonoBehaviour {
 				// The prefab stack is capped at three even when more boxes are owned; the badge
 				// carries the real count. Each box gets a random yaw so the pile looks
 				// hand-stacked.
-				for (int i = 0; i < Mathf.Min (3, Mathf.Min (Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().PrevShownBoxes, Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen)); i++) {
+				for (int i = 0; i < Mathf.Min (m_maxStackedBoxes, Mathf.Min (Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().PrevShownBoxes, Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen)); i++) {
 					GameObject boxGO = GameObject.Instantiate (m_boxPrefab);
 					boxGO.transform.parent = this.transform;
 					boxGO.transform.localScale = Vector3.one;
@@ -92,7 +92,7 @@ public class BoxStackController : MonoBehaviour {
 			}
 			// Starts from the boxes already spawned, so only the missing ones up to three fly in,
 			// from four offsets up to their stack slot.
-			for (int i = m_boxes.Count; i < Mathf.Min (3, Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen); i++) {
+			for (int i = m_boxes.Count; i < Mathf.Min (m_maxStackedBoxes, Fenlera.Singleton<SaveDataManager>.Instance.GetSaveData ().BoxesToOpen); i++) {
 				GameObject boxGO = GameObject.Instantiate (m_boxPrefab);
 				boxGO.transform.parent = this.transform;
 				boxGO.transform.localScale = Vector3.one;
