@@ -113,13 +113,13 @@ public class Draggable : MonoBehaviour {
 					movingAverageDeltaTimes[movingAverageIndex] = Time.deltaTime;
                 	lastPosition = transform.localPosition;
 				} else {
-                	Vector3 groundCheck = referenceLayer.transform.InverseTransformPoint(ray.GetPoint(referenceLayer.transform.localPosition.z));
+                	Vector3 pointOnLayer = referenceLayer.transform.InverseTransformPoint(ray.GetPoint(referenceLayer.transform.localPosition.z));
 					// Calculate difference in Reference Layer coordinates
             		
                 	movingAverageIndex = (movingAverageIndex + 1) % movingAverageCount;
-					movingAverageDeltaPositions[movingAverageIndex] = groundCheck - lastPosition;
+					movingAverageDeltaPositions[movingAverageIndex] = pointOnLayer - lastPosition;
 					movingAverageDeltaTimes[movingAverageIndex] = Time.deltaTime;
-                	lastPosition = groundCheck;
+                	lastPosition = pointOnLayer;
 				}
 
                 lastRay = ray;
