@@ -96,7 +96,7 @@ public class BranchMeshGenerator : MonoBehaviour {
     void GenerateBranch(BonsaiBranch branch, float texCoordV, bool regenerateTriangles)
     {
         Vector3 localInnerVert = Vector3.zero; // Temporary vert used for computing next locations
-        float texCoordU = 1.0f / (float)NumberOfSides;
+        float texCoordU = 1.0f / NumberOfSides;
         float texCoordUStep = Mathf.PI * 2.0f * texCoordU;
         Vector2 texCoord = new Vector2(0, texCoordV);
         int previousRingCenter = -1;

@@ -120,7 +120,7 @@ public class FullScreenBlur : Singleton<FullScreenBlur> {
             m_blurCoroutine = StartCoroutine(AnimateBlur(blurSteps, duration));
             // In non-blocking mode the caller resumes after one step's time, once the capture is
             // faded in, while the rest of the blur keeps animating.
-            yield return new WaitForSeconds(duration / (float) blurSteps);
+            yield return new WaitForSeconds(duration / blurSteps);
         }
 
         if (disableRenderCameras) {
