@@ -263,10 +263,8 @@ public class BonzaiController : MonoBehaviour
 
 	public IEnumerator FadeOutWelcomeText()
 	{
-		float duration;
-		float t;
-		t = 0f;
-		duration = 0.5f;
+		float t = 0f;
+		float duration = 0.5f;
 
 		while (t < 1f)
 		{
@@ -279,11 +277,8 @@ public class BonzaiController : MonoBehaviour
 
 	public IEnumerator ShowWelcomeTextWithMessage(string message)
 	{
-		float duration;
-		float t;
-
-		duration = 0.5f;
-		t = 0f;
+		float duration = 0.5f;
+		float t = 0f;
 		this.m_welcomeTextAlpha.Alpha = 0f;
 		this.m_welcomeTextAlpha.gameObject.SetActive(true);
 		this.m_welcomeText.text = message;
