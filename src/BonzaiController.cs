@@ -108,32 +108,26 @@ public class BonzaiController : MonoBehaviour
 	{
 		if (!this.m_generated && Singleton<SystemLoader>.Instance.IsInitialised())
 		{
-			double num;
-
 			// Water defaults to 3 % of the reward time per drop, and to a 0.25 h reward time when
 			// NEXT_REWARD_HOURS is absent (0.03 × 0.25 h = 27 s). With 4 h configured, a drop
 			// removes 0.12 h (7.2 min).
-			num = 0.029999999329447746;
-			float? configurationFloat;
-			float valueOrDefault;
+			double timePercentPerWater = 0.03f;
+			float rewardHours;
 
-			configurationFloat = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("TIME_PERCENT_PER_WATER");
-			if (configurationFloat.HasValue)
+			float? configuredPercent = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("TIME_PERCENT_PER_WATER");
+			if (configuredPercent.HasValue)
 			{
-				num = configurationFloat.GetValueOrDefault();
+				timePercentPerWater = configuredPercent.GetValueOrDefault();
 			}
-			long num2;
+			long ticksPerWater = TimeSpan.FromHours(timePercentPerWater * 0.25).Ticks;
 
-			num2 = TimeSpan.FromHours(num * 0.25).Ticks;
-			float? nullable;
-
-			nullable = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS");
-			valueOrDefault = nullable.GetValueOrDefault();
-			if (nullable.HasValue)
+			float? configuredRewardHours = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS");
+			rewardHours = configuredRewardHours.GetValueOrDefault();
+			if (configuredRewardHours.HasValue)
 			{
-				num2 = TimeSpan.FromHours(num * (double)valueOrDefault).Ticks;
+				ticksPerWater = TimeSpan.FromHours(timePercentPerWater * rewardHours).Ticks;
 			}
-			this.m_ticksRemovedPerWater = num2;
+			this.m_ticksRemovedPerWater = ticksPerWater;
 			// Data must be set up before the slot list is built, and the list must exist before
 			// FillWithTiles indexes it.
 			this.SetupWithBonsaiData(Singleton<SaveDataManager>.Instance.GetSaveData().BonsaiTreeData);
@@ -147,17 +141,11 @@ public class BonzaiController : MonoBehaviour
 		}
 		if (UnityEngine.Input.GetMouseButton(0))
 		{
-			Camera main;
-			Ray ray;
-			
-			main = Camera.main;
-			ray = main.ScreenPointToRay(Input.mousePosition); 
+			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 			foreach (BonsaiTileSlotController tileSlot in this.tileSlots)
 			{
 				RaycastHit raycastHit;
-				TileSlotDragSession dragSession;
-				
-				dragSession = tileSlot.GetDragSession();
+				TileSlotDragSession dragSession = tileSlot.GetDragSession();
 				// Raycasts against this box collider alone, so other colliders never block the
 				// pick-up. Every slot under the held pointer is picked up.
 				if (!dragSession.IsDragging() && dragSession.GetComponent<BoxCollider>().Raycast(ray, out raycastHit, float.MaxValue))
@@ -229,7 +217,7 @@ public class BonzaiController : MonoBehaviour
 		{
 			yield return null;
 		}
-		((Component)this.m_acornAnimation).gameObject.SetActive(false);
+		this.m_acornAnimation.gameObject.SetActive(false);
 	}
 
 	public void StopRain()
@@ -254,7 +242,7 @@ public class BonzaiController : MonoBehaviour
 		// Physics gets 0.1 s less than the flag wait, so it has settled before physicsEnabled
 		// drops.
 		this.m_modelGenerator.DisablePhysics(duration - 0.1f);
-		while ((double)t < 1.0)
+		while (t < 1.0)
 		{
 			t = t + Time.deltaTime / duration;
 			yield return null;
@@ -275,10 +263,8 @@ public class BonzaiController : MonoBehaviour
 
 	public IEnumerator FadeOutWelcomeText()
 	{
-		float duration;
-		float t;
-		t = 0f;
-		duration = 0.5f;
+		float t = 0f;
+		float duration = 0.5f;
 
 		while (t < 1f)
 		{
@@ -286,18 +272,15 @@ public class BonzaiController : MonoBehaviour
 			this.m_welcomeTextAlpha.Alpha = 1f - t;
 			yield return null;
 		}
-		((Component)this.m_welcomeTextAlpha).gameObject.SetActive(false);
+		this.m_welcomeTextAlpha.gameObject.SetActive(false);
 	}
 
 	public IEnumerator ShowWelcomeTextWithMessage(string message)
 	{
-		float duration;
-		float t;
-
-		duration = 0.5f;
-		t = 0f;
+		float duration = 0.5f;
+		float t = 0f;
 		this.m_welcomeTextAlpha.Alpha = 0f;
-		((Component)this.m_welcomeTextAlpha).gameObject.SetActive(true);
+		this.m_welcomeTextAlpha.gameObject.SetActive(true);
 		this.m_welcomeText.text = message;
 		while (t < 1f)
 		{
@@ -309,8 +292,8 @@ public class BonzaiController : MonoBehaviour
 
 	public IEnumerator PlayIntroSequence()
 	{
-		((Component)this.m_waterButton).gameObject.SetActive(false);
-		((Component)this.m_acornAnimation).gameObject.SetActive(true);
+		this.m_waterButton.gameObject.SetActive(false);
+		this.m_acornAnimation.gameObject.SetActive(true);
 		yield return new WaitForSeconds(2f);
 		yield return ShowWelcomeTextWithMessage("Mighty Oaks\ngrows from\nsmall acorns...");
 		yield return new WaitForSeconds(2f);
@@ -320,7 +303,7 @@ public class BonzaiController : MonoBehaviour
 			yield return null;
 		}
 		yield return new WaitForSeconds(0.5f);
-		((Component)this.m_waterButton).gameObject.SetActive(true);
+		this.m_waterButton.gameObject.SetActive(true);
 		this.m_waterButtonAnimation.Play();
 	}
 
@@ -422,7 +405,7 @@ public class BonzaiController : MonoBehaviour
 			if (m_bonsaiData.currentLevel == 1)
 			{
 				// Level 1 places its slots at about 45° and 225° (±10°). Other levels pass -1.
-				direction = UnityEngine.Random.Range(-10f, 10f) + 45f + (float)i * 180f;
+				direction = UnityEngine.Random.Range(-10f, 10f) + 45f + i * 180f;
 			}
 			int slotId = m_modelGenerator.AddNewTileSlot(direction);
 			GameObject slot = m_modelGenerator.GetSlotInstanceWithId(slotId);
@@ -445,10 +428,10 @@ public class BonzaiController : MonoBehaviour
 		UpdateTileSlotList();
 		if (m_bonsaiData.currentLevel == 2)
 		{
-			foreach (BonsaiTileSlotController slot2 in tileSlots)
+			foreach (BonsaiTileSlotController tileSlot in tileSlots)
 			{
-				slot2.FinsishGrowingTile();
-				slot2.SetTimerAllowed();
+				tileSlot.FinsishGrowingTile();
+				tileSlot.SetTimerAllowed();
 			}
 		}
 		// Retargets the simulator to the new next level.
@@ -481,30 +464,27 @@ public class BonzaiController : MonoBehaviour
 
 	private void SpreadOutWaterOnGrowingTiles(float waterAmount)
 	{
-		int num;
-		float num2;
+		int growingCount = GrowingTileCount();
 
-		num = GrowingTileCount();
-		num2 = waterAmount;
 		// Every slot index gets the detracted time, whether or not its tile is still growing.
 		for (int i = 0; i < tileSlots.Count; i++)
 		{
 			TileData growingTile = Singleton<SaveDataManager>.Instance.GetSaveData().LocalInventory.GetGrowingTile(i);
-			growingTile.DetractedTime += (long)((double)num2 * m_ticksRemovedPerWater);
+			growingTile.DetractedTime += (long)(waterAmount * m_ticksRemovedPerWater);
 		}
 	}
 
 	public int GrowingTileCount()
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < tileSlots.Count; i++)
 		{
 			if (tileSlots[i].IsTileGrowing())
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public IEnumerator PickTilesIfAnyDone()
