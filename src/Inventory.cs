@@ -43,15 +43,11 @@ public class Inventory
     public TileData GetGrowingTile(int tileSlotId)
     {
         TileData result = null;
-        using (List<TileData>.Enumerator enumerator = this.GrowingTiles.GetEnumerator())
+        foreach (TileData tileData in this.GrowingTiles)
         {
-            while (enumerator.MoveNext())
+            if (tileData.SlotID == tileSlotId)
             {
-                TileData tileData = enumerator.Current;
-                if (tileData.SlotID == tileSlotId)
-                {
-                    result = tileData;
-                }
+                result = tileData;
             }
         }
         if (result == null)
@@ -80,15 +76,11 @@ public class Inventory
     public long GetLatestGrowingTileTimestamp()
     {
         long ticks = DateTime.UtcNow.Ticks;
-        using (List<TileData>.Enumerator enumerator = this.GrowingTiles.GetEnumerator())
+        foreach (TileData tileData in this.GrowingTiles)
         {
-            while (enumerator.MoveNext())
+            if (tileData.Timestamp - tileData.DetractedTime > ticks)
             {
-                TileData tileData = enumerator.Current;
-                if (tileData.Timestamp - tileData.DetractedTime > ticks)
-                {
-                    ticks = tileData.Timestamp - tileData.DetractedTime;
-                }
+                ticks = tileData.Timestamp - tileData.DetractedTime;
             }
         }
         return ticks;
@@ -106,15 +98,11 @@ public class Inventory
             if (tileData.SlotID == slotId)
             {
                 int num = 0;
-                using (List<TileData>.Enumerator enumerator = this.UsableTiles.GetEnumerator())
+                foreach (TileData tileData2 in this.UsableTiles)
                 {
-                    while (enumerator.MoveNext())
+                    if (Board.IsVocal(tileData2.Letter))
                     {
-                        TileData tileData2 = enumerator.Current;
-                        if (Board.IsVocal(tileData2.Letter))
-                        {
-                            num++;
-                        }
+                        num++;
                     }
                 }
                 // With 2 vowels in 10 tiles the modifier is 1 - 4/10 = 0.6; an empty inventory
@@ -186,15 +174,11 @@ public class Inventory
     public List<TileData> GetTilesWithColor(int colorId)
     {
         List<TileData> list = new List<TileData>();
-        using (List<TileData>.Enumerator enumerator = this.UsableTiles.GetEnumerator())
+        foreach (TileData tileData in this.UsableTiles)
         {
-            while (enumerator.MoveNext())
+            if (tileData.ColorID == colorId)
             {
-                TileData tileData = enumerator.Current;
-                if (tileData.ColorID == colorId)
-                {
-                    list.Add(tileData);
-                }
+                list.Add(tileData);
             }
         }
         this.SortTilesAlphabetically(list);
@@ -204,15 +188,11 @@ public class Inventory
     public List<TileData> GetTilesWithType(TileType tileType)
     {
         List<TileData> list = new List<TileData>();
-        using (List<TileData>.Enumerator enumerator = this.UsableTiles.GetEnumerator())
+        foreach (TileData tileData in this.UsableTiles)
         {
-            while (enumerator.MoveNext())
+            if (tileData.Type == tileType)
             {
-                TileData tileData = enumerator.Current;
-                if (tileData.Type == tileType)
-                {
-                    list.Add(tileData);
-                }
+                list.Add(tileData);
             }
         }
         return this.SortTilesAlphabetically(list);
