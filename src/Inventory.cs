@@ -53,10 +53,10 @@ public class Inventory
         if (result == null)
         {
             result = Fenlera.Singleton<TileGiftManager>.Instance.RewardTile(0, false, false);
-            float value = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
+            float nextRewardHours = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
             // New tiles queue after the latest growing tile, so each one ripens NEXT_REWARD_HOURS
             // after the one before it.
-            result.Timestamp = this.GetLatestGrowingTileTimestamp() + TimeSpan.FromHours((double)value).Ticks;
+            result.Timestamp = this.GetLatestGrowingTileTimestamp() + TimeSpan.FromHours(nextRewardHours).Ticks;
             result.CreatedTimestamp = DateTime.UtcNow.Ticks;
             result.SlotID = tileSlotId;
             this.GrowingTiles.Add(result);
@@ -97,17 +97,17 @@ public class Inventory
             TileData tileData = this.GrowingTiles[i];
             if (tileData.SlotID == slotId)
             {
-                int num = 0;
-                foreach (TileData tileData2 in this.UsableTiles)
+                int vowelCount = 0;
+                foreach (TileData usableTile in this.UsableTiles)
                 {
-                    if (Board.IsVocal(tileData2.Letter))
+                    if (Board.IsVocal(usableTile.Letter))
                     {
-                        num++;
+                        vowelCount++;
                     }
                 }
                 // With 2 vowels in 10 tiles the modifier is 1 - 4/10 = 0.6; an empty inventory
                 // holds no vowels and gives 1.
-                float rateModifier = (this.UsableTiles.Count > 0) ? (1f - (float)(num * 2) / (float)this.UsableTiles.Count) : 1f;
+                float rateModifier = (this.UsableTiles.Count > 0) ? (1f - (float)(vowelCount * 2) / this.UsableTiles.Count) : 1f;
                 tileData.Letter = Fenlera.Singleton<Board>.Instance.GetRandomLetter(rateModifier);
             }
         }
@@ -133,8 +133,8 @@ public class Inventory
     private TileData CreateNewUsableTile(int colorId = -1)
     {
         TileType tileType = TileType.None;
-        float value = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("CHANCE_FOR_SHUFFLE_TILE").Value;
-        if (UnityEngine.Random.Range(0f, 1f) < value)
+        float shuffleTileChance = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("CHANCE_FOR_SHUFFLE_TILE").Value;
+        if (UnityEngine.Random.Range(0f, 1f) < shuffleTileChance)
         {
             tileType = TileType.ShuffleTile;
         }
@@ -157,8 +157,8 @@ public class Inventory
     /// </summary>
     public bool HasPassedNextReward()
     {
-        float value = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
-        long ticks = TimeSpan.FromHours((double)value).Ticks;
+        float nextRewardHours = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
+        long ticks = TimeSpan.FromHours(nextRewardHours).Ticks;
         return DateTime.UtcNow.Subtract(this.GetDateForLastReward()).Ticks > ticks;
     }
 
@@ -167,8 +167,8 @@ public class Inventory
     /// </summary>
     public TimeSpan GetTimeLeftUntilReward()
     {
-        float value = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
-        return this.GetDateForLastReward().AddHours((double)value).Subtract(DateTime.UtcNow);
+        float nextRewardHours = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
+        return this.GetDateForLastReward().AddHours(nextRewardHours).Subtract(DateTime.UtcNow);
     }
 
     public List<TileData> GetTilesWithColor(int colorId)
@@ -205,12 +205,12 @@ public class Inventory
     {
         result.Sort(delegate(TileData t1, TileData t2)
         {
-            int num = t1.Type.CompareTo(t2.Type);
-            if (num == 0)
+            int typeCompare = t1.Type.CompareTo(t2.Type);
+            if (typeCompare == 0)
             {
                 return t1.Letter.CompareTo(t2.Letter);
             }
-            return num;
+            return typeCompare;
         });
         return result;
     }
@@ -220,15 +220,15 @@ public class Inventory
     /// </summary>
     public int GrowingTileCount()
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < this.GrowingTiles.Count; i++)
         {
             if (!Fenlera.Singleton<InventoryDatasource>.Instance.HasPassedTimestamp(this.GrowingTiles[i]))
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     [JsonProperty]
