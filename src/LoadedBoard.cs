@@ -286,33 +286,33 @@ public class LoadedBoard : Focusable {
             List<TutorialMove> moves = new List<TutorialMove>();
 
             if(tileFromInventory != null) {
-                TutorialMove tm = new TutorialMove();
-                tm.m_moveType = TutorialMoveType.Drag;
-                tm.m_positions = new List<TutorialPosition>();
-                tm.m_character = tileFromInventory.tileData.Letter.ToString();
-                tm.m_optIn = true;
+                TutorialMove dragMove = new TutorialMove();
+                dragMove.m_moveType = TutorialMoveType.Drag;
+                dragMove.m_positions = new List<TutorialPosition>();
+                dragMove.m_character = tileFromInventory.tileData.Letter.ToString();
+                dragMove.m_optIn = true;
 
-                tm.m_positions.Add(new TutorialPosition() {
+                dragMove.m_positions.Add(new TutorialPosition() {
                     posX = tileFromInventory.tileData.PositionX,
                     posZ = tileFromInventory.tileData.PositionY
                 });
 
-                moves.Add(tm);
+                moves.Add(dragMove);
             }
 
-            TutorialMove tm2 = new TutorialMove();
-            tm2.m_moveType = TutorialMoveType.Swipe;
-            tm2.m_positions = new List<TutorialPosition>();
-            tm2.m_optIn = true;
+            TutorialMove swipeMove = new TutorialMove();
+            swipeMove.m_moveType = TutorialMoveType.Swipe;
+            swipeMove.m_positions = new List<TutorialPosition>();
+            swipeMove.m_optIn = true;
 
             foreach(TileController tile in sequence) {
-                tm2.m_positions.Add(new TutorialPosition() {
+                swipeMove.m_positions.Add(new TutorialPosition() {
                     posX = tile.tileData.PositionX,
                     posZ = tile.tileData.PositionY
                 });
             }
 
-            moves.Add(tm2);
+            moves.Add(swipeMove);
 
             SetTutorialMoves(moves);
         }
