@@ -59,8 +59,8 @@ public class OpenBoxController : MonoBehaviour {
 			t += Time.deltaTime / duration;
 			// The interpolation factor grows with t squared so the drop accelerates; it can pass 1
 			// on the last frame.
-			float y = 0.5f * t * t * duration * duration / deltaY * g;
-			transform.localPosition = Vector3.Lerp(fromPosition, targetPosition, y);
+			float fallFraction = 0.5f * t * t * duration * duration / deltaY * g;
+			transform.localPosition = Vector3.Lerp(fromPosition, targetPosition, fallFraction);
 
 			yield return null;
 		}
