@@ -54,10 +54,10 @@ public class InventoryDatasource : Singleton<InventoryDatasource> {
 	public bool HasPassedTimestamp(TileData tileData){
 		// Timestamp and DetractedTime are DateTime binary values, so subtracting DetractedTime
 		// moves the ready time earlier by that many ticks.
-		DateTime createdTime = DateTime.FromBinary(tileData.Timestamp - tileData.DetractedTime);
+		DateTime readyTime = DateTime.FromBinary(tileData.Timestamp - tileData.DetractedTime);
 		// Returns true only once the adjusted time is strictly in the past; an equal time still
 		// counts as not passed.
-		if(DateTime.UtcNow.Subtract(createdTime).Ticks > 0){
+		if(DateTime.UtcNow.Subtract(readyTime).Ticks > 0){
 			return true;
 		}
 		return false;
