@@ -183,9 +183,9 @@ public partial class IAPOfferProvider_GooglePlay : IAPOfferProvider
 				}
 			};
 			
-	        GoogleIABManager.queryInventoryFailedEvent += obj => {
+	        GoogleIABManager.queryInventoryFailedEvent += error => {
 				
-				DebugLog.LogWarning("[IAPOfferProvider] query inventory failed: " + obj );
+				DebugLog.LogWarning("[IAPOfferProvider] query inventory failed: " + error );
 				StartCoroutine( WaitAndRetryProductQuery() );
 				
 			};
