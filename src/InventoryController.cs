@@ -114,7 +114,7 @@ public class InventoryController : MonoBehaviour {
 		// before the first larger index or at the end.
 		for (int i = 0; i <= m_slots.Count; i++) {
 			if (i == m_slots.Count) {
-				GameObject slotGO = (GameObject)GameObject.Instantiate(m_inventorySlotPrefab);
+				GameObject slotGO = GameObject.Instantiate(m_inventorySlotPrefab);
 				InventorySlot slot = slotGO.GetComponent<InventorySlot>();
 				slot.transform.SetParent(transform, true);
 				slot.index = index;
@@ -134,7 +134,7 @@ public class InventoryController : MonoBehaviour {
 					item.Insert(insertRemoveDuration, easePosition);
 					break;
 				} else if (slot.index > index) {
-					GameObject slotGO = (GameObject)GameObject.Instantiate(m_inventorySlotPrefab);
+					GameObject slotGO = GameObject.Instantiate(m_inventorySlotPrefab);
 					InventorySlot newSlot = slotGO.GetComponent<InventorySlot>();
 					newSlot.transform.SetParent(transform, true);
 					newSlot.index = index;
