@@ -173,29 +173,29 @@ public class Inventory
 
     public List<TileData> GetTilesWithColor(int colorId)
     {
-        List<TileData> list = new List<TileData>();
+        List<TileData> tiles = new List<TileData>();
         foreach (TileData tileData in this.UsableTiles)
         {
             if (tileData.ColorID == colorId)
             {
-                list.Add(tileData);
+                tiles.Add(tileData);
             }
         }
-        this.SortTilesAlphabetically(list);
-        return this.SortTilesAlphabetically(list);
+        this.SortTilesAlphabetically(tiles);
+        return this.SortTilesAlphabetically(tiles);
     }
 
     public List<TileData> GetTilesWithType(TileType tileType)
     {
-        List<TileData> list = new List<TileData>();
+        List<TileData> tiles = new List<TileData>();
         foreach (TileData tileData in this.UsableTiles)
         {
             if (tileData.Type == tileType)
             {
-                list.Add(tileData);
+                tiles.Add(tileData);
             }
         }
-        return this.SortTilesAlphabetically(list);
+        return this.SortTilesAlphabetically(tiles);
     }
 
     /// <summary>
