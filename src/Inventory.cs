@@ -43,24 +43,20 @@ public class Inventory
     public TileData GetGrowingTile(int tileSlotId)
     {
         TileData result = null;
-        using (List<TileData>.Enumerator enumerator = this.GrowingTiles.GetEnumerator())
+        foreach (TileData tileData in this.GrowingTiles)
         {
-            while (enumerator.MoveNext())
+            if (tileData.SlotID == tileSlotId)
             {
-                TileData tileData = enumerator.Current;
-                if (tileData.SlotID == tileSlotId)
-                {
-                    result = tileData;
-                }
+                result = tileData;
             }
         }
         if (result == null)
         {
             result = Fenlera.Singleton<TileGiftManager>.Instance.RewardTile(0, false, false);
-            float value = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
+            float nextRewardHours = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
             // New tiles queue after the latest growing tile, so each one ripens NEXT_REWARD_HOURS
             // after the one before it.
-            result.Timestamp = this.GetLatestGrowingTileTimestamp() + TimeSpan.FromHours((double)value).Ticks;
+            result.Timestamp = this.GetLatestGrowingTileTimestamp() + TimeSpan.FromHours(nextRewardHours).Ticks;
             result.CreatedTimestamp = DateTime.UtcNow.Ticks;
             result.SlotID = tileSlotId;
             this.GrowingTiles.Add(result);
@@ -80,15 +76,11 @@ public class Inventory
     public long GetLatestGrowingTileTimestamp()
     {
         long ticks = DateTime.UtcNow.Ticks;
-        using (List<TileData>.Enumerator enumerator = this.GrowingTiles.GetEnumerator())
+        foreach (TileData tileData in this.GrowingTiles)
         {
-            while (enumerator.MoveNext())
+            if (tileData.Timestamp - tileData.DetractedTime > ticks)
             {
-                TileData tileData = enumerator.Current;
-                if (tileData.Timestamp - tileData.DetractedTime > ticks)
-                {
-                    ticks = tileData.Timestamp - tileData.DetractedTime;
-                }
+                ticks = tileData.Timestamp - tileData.DetractedTime;
             }
         }
         return ticks;
@@ -105,21 +97,17 @@ public class Inventory
             TileData tileData = this.GrowingTiles[i];
             if (tileData.SlotID == slotId)
             {
-                int num = 0;
-                using (List<TileData>.Enumerator enumerator = this.UsableTiles.GetEnumerator())
+                int vowelCount = 0;
+                foreach (TileData usableTile in this.UsableTiles)
                 {
-                    while (enumerator.MoveNext())
+                    if (Board.IsVocal(usableTile.Letter))
                     {
-                        TileData tileData2 = enumerator.Current;
-                        if (Board.IsVocal(tileData2.Letter))
-                        {
-                            num++;
-                        }
+                        vowelCount++;
                     }
                 }
                 // With 2 vowels in 10 tiles the modifier is 1 - 4/10 = 0.6; an empty inventory
                 // holds no vowels and gives 1.
-                float rateModifier = (this.UsableTiles.Count > 0) ? (1f - (float)(num * 2) / (float)this.UsableTiles.Count) : 1f;
+                float rateModifier = (this.UsableTiles.Count > 0) ? (1f - (float)(vowelCount * 2) / this.UsableTiles.Count) : 1f;
                 tileData.Letter = Fenlera.Singleton<Board>.Instance.GetRandomLetter(rateModifier);
             }
         }
@@ -145,8 +133,8 @@ public class Inventory
     private TileData CreateNewUsableTile(int colorId = -1)
     {
         TileType tileType = TileType.None;
-        float value = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("CHANCE_FOR_SHUFFLE_TILE").Value;
-        if (UnityEngine.Random.Range(0f, 1f) < value)
+        float shuffleTileChance = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("CHANCE_FOR_SHUFFLE_TILE").Value;
+        if (UnityEngine.Random.Range(0f, 1f) < shuffleTileChance)
         {
             tileType = TileType.ShuffleTile;
         }
@@ -169,8 +157,8 @@ public class Inventory
     /// </summary>
     public bool HasPassedNextReward()
     {
-        float value = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
-        long ticks = TimeSpan.FromHours((double)value).Ticks;
+        float nextRewardHours = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
+        long ticks = TimeSpan.FromHours(nextRewardHours).Ticks;
         return DateTime.UtcNow.Subtract(this.GetDateForLastReward()).Ticks > ticks;
     }
 
@@ -179,43 +167,35 @@ public class Inventory
     /// </summary>
     public TimeSpan GetTimeLeftUntilReward()
     {
-        float value = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
-        return this.GetDateForLastReward().AddHours((double)value).Subtract(DateTime.UtcNow);
+        float nextRewardHours = Fenlera.Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS").Value;
+        return this.GetDateForLastReward().AddHours(nextRewardHours).Subtract(DateTime.UtcNow);
     }
 
     public List<TileData> GetTilesWithColor(int colorId)
     {
-        List<TileData> list = new List<TileData>();
-        using (List<TileData>.Enumerator enumerator = this.UsableTiles.GetEnumerator())
+        List<TileData> tiles = new List<TileData>();
+        foreach (TileData tileData in this.UsableTiles)
         {
-            while (enumerator.MoveNext())
+            if (tileData.ColorID == colorId)
             {
-                TileData tileData = enumerator.Current;
-                if (tileData.ColorID == colorId)
-                {
-                    list.Add(tileData);
-                }
+                tiles.Add(tileData);
             }
         }
-        this.SortTilesAlphabetically(list);
-        return this.SortTilesAlphabetically(list);
+        this.SortTilesAlphabetically(tiles);
+        return this.SortTilesAlphabetically(tiles);
     }
 
     public List<TileData> GetTilesWithType(TileType tileType)
     {
-        List<TileData> list = new List<TileData>();
-        using (List<TileData>.Enumerator enumerator = this.UsableTiles.GetEnumerator())
+        List<TileData> tiles = new List<TileData>();
+        foreach (TileData tileData in this.UsableTiles)
         {
-            while (enumerator.MoveNext())
+            if (tileData.Type == tileType)
             {
-                TileData tileData = enumerator.Current;
-                if (tileData.Type == tileType)
-                {
-                    list.Add(tileData);
-                }
+                tiles.Add(tileData);
             }
         }
-        return this.SortTilesAlphabetically(list);
+        return this.SortTilesAlphabetically(tiles);
     }
 
     /// <summary>
@@ -225,12 +205,12 @@ public class Inventory
     {
         result.Sort(delegate(TileData t1, TileData t2)
         {
-            int num = t1.Type.CompareTo(t2.Type);
-            if (num == 0)
+            int typeCompare = t1.Type.CompareTo(t2.Type);
+            if (typeCompare == 0)
             {
                 return t1.Letter.CompareTo(t2.Letter);
             }
-            return num;
+            return typeCompare;
         });
         return result;
     }
@@ -240,15 +220,15 @@ public class Inventory
     /// </summary>
     public int GrowingTileCount()
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < this.GrowingTiles.Count; i++)
         {
             if (!Fenlera.Singleton<InventoryDatasource>.Instance.HasPassedTimestamp(this.GrowingTiles[i]))
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     [JsonProperty]
