@@ -20,15 +20,15 @@ public class RoomData
         this.m_roomIdentifier = rb.GetUniqueIdentifier();
 
         // Each board takes one random unlock letter until they run out; later boards get none.
-        List<TileData> list = this.GetUnlockTiles(rb);
+        List<TileData> unlockTiles = this.GetUnlockTiles(rb);
 
         for (int i = 0; i < rb.GetNumberOfBlueprints(); i++)
         {
             TileData unlockTile = null;
-            if (list.Count > 0)
+            if (unlockTiles.Count > 0)
             {
-                unlockTile = list[UnityEngine.Random.Range(0, list.Count)];
-                list.Remove(unlockTile);
+                unlockTile = unlockTiles[UnityEngine.Random.Range(0, unlockTiles.Count)];
+                unlockTiles.Remove(unlockTile);
             }
 
             LevelBlueprint blueprint = rb.GetBlueprint(i);
@@ -138,17 +138,16 @@ public class RoomData
 
     public List<TileData> GetUnlockInventory()
     {
-        List<TileData> list = new List<TileData>();
-        BoardData[] allBoardData = this.m_allBoardData;
-        for (int i = 0; i < allBoardData.Length; i++)
+        List<TileData> unlockInventory = new List<TileData>();
+        for (int i = 0; i < this.m_allBoardData.Length; i++)
         {
-            BoardData boardData = allBoardData[i];
+            BoardData boardData = this.m_allBoardData[i];
             if (boardData.Unlocked && boardData.UnlockTile != null)
             {
-                list.Add(boardData.UnlockTile);
+                unlockInventory.Add(boardData.UnlockTile);
             }
         }
-        return list;
+        return unlockInventory;
     }
 
     public BoardData GetBoardData(int boardIndex)
@@ -167,7 +166,7 @@ public class RoomData
     /// </summary>
     private void SetPrefilledTiles(RoomBlueprint rb)
     {
-        List<TileData> list = new List<TileData>();
+        List<TileData> prefilledTiles = new List<TileData>();
         string doorUnlockWord = rb.GetDoorUnlockWord();
         bool[] prefilledLetters = rb.GetPrefilledLetters();
         // prefilledLetters must have at least as many entries as the door word has letters.
@@ -184,23 +183,23 @@ public class RoomData
                     PositionY = 0,
                     PositionZ = 0
                 };
-                list.Add(item);
+                prefilledTiles.Add(item);
             }
         }
-        this.m_prefilledTiles = list.ToArray();
+        this.m_prefilledTiles = prefilledTiles.ToArray();
     }
 
     public int GetNumberOfBoardsComplete()
     {
-        int num = 0;
+        int completeCount = 0;
         for (int i = 0; i < this.m_allBoardData.Length; i++)
         {
             if (this.m_allBoardData[i].Unlocked)
             {
-                num++;
+                completeCount++;
             }
         }
-        return num;
+        return completeCount;
     }
 
     /// <summary>
@@ -208,7 +207,7 @@ public class RoomData
     /// </summary>
     private List<TileData> GetUnlockTiles(RoomBlueprint rb)
     {
-        List<TileData> list = new List<TileData>();
+        List<TileData> unlockTiles = new List<TileData>();
         string doorUnlockWord = rb.GetDoorUnlockWord();
         bool[] prefilledLetters = rb.GetPrefilledLetters();
         for (int i = 0; i < doorUnlockWord.Length; i++)
@@ -222,10 +221,10 @@ public class RoomData
                     Letter = letter,
                     GlobalID = -1L
                 };
-                list.Add(item);
+                unlockTiles.Add(item);
             }
         }
-        return list;
+        return unlockTiles;
     }
 
     [JsonProperty] private BoardData[] m_allBoardData;
