@@ -96,12 +96,12 @@ public class RoomLoader : MonoBehaviour {
 			// 20 degrees span 40, at -20, 0 and 20.
 			float fullRotation = (rb.GetNumberOfBlueprints() - 1)  * m_plinthPlacementSpacing;
 			for(int i = 0; i < rb.GetNumberOfBlueprints(); i++){
-				GameObject plinthObj = (GameObject)Instantiate(m_plinthPrefab);
-				Transform transform = plinthObj.GetComponent<Transform>();
-				transform.parent = parentTransform;
+				GameObject plinthObj = Instantiate(m_plinthPrefab);
+				Transform plinthTransform = plinthObj.GetComponent<Transform>();
+				plinthTransform.parent = parentTransform;
 				// The extra 180 degrees turns each plinth back toward the room centre.
-				transform.rotation = parentTransform.rotation * Quaternion.Euler(0.0f, i * m_plinthPlacementSpacing  + 180.0f - fullRotation / 2.0f, 0.0f);
-                transform.position = parentTransform.position + parentTransform.rotation * Quaternion.Euler(0.0f, i * m_plinthPlacementSpacing - fullRotation / 2.0f, 0.0f) * Vector3.forward * m_plinthPlacementDistance;
+				plinthTransform.rotation = parentTransform.rotation * Quaternion.Euler(0.0f, i * m_plinthPlacementSpacing  + 180.0f - fullRotation / 2.0f, 0.0f);
+                plinthTransform.position = parentTransform.position + parentTransform.rotation * Quaternion.Euler(0.0f, i * m_plinthPlacementSpacing - fullRotation / 2.0f, 0.0f) * Vector3.forward * m_plinthPlacementDistance;
 				loadedBoardList.Add(plinthObj.GetComponent<LoadedBoard>());
 			}
 			m_boards = loadedBoardList.ToArray();
