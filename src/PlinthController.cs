@@ -82,7 +82,7 @@ public class PlinthController : MonoBehaviour {
 
         foreach(TileController tile in m_tilePlacement.GetAllTileControllers()) {
 
-            GameObject physicsGO = (GameObject)Instantiate(m_tilePhysicsPrefab, transform);
+            GameObject physicsGO = Instantiate(m_tilePhysicsPrefab, transform);
 
             physicsGO.transform.position = tile.transform.position;
             physicsGO.transform.rotation = tile.transform.rotation;
