@@ -40,7 +40,7 @@ public class PlaneDragController : BaseDragController
 
     public override void UpdateDrag(Vector2 mousePosition, Ray ray, Draggable draggable)
     {
-        Plane p = new Plane(transform.rotation * Vector3.back, transform.position + (planeOffset * (transform.rotation * Vector3.back)));
+        Plane plane = new Plane(transform.rotation * Vector3.back, transform.position + (planeOffset * (transform.rotation * Vector3.back)));
 
         if (draggable.referenceLayer != null)
         {
@@ -49,7 +49,7 @@ public class PlaneDragController : BaseDragController
 
         float enter;
 
-        if (p.Raycast(ray, out enter))
+        if (plane.Raycast(ray, out enter))
         {
             // The hit point is converted to local space because the draggable is parented here and
             // eased in local coordinates.
