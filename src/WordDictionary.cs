@@ -152,15 +152,15 @@ public class WordDictionary
 		int[] offsets = new int[30];
 		int letterCount = 0;
 		int k = 0;
-		int i2 = 0;
+		int endLetterCount = 0;
 		int rootNodeOffset = 1;
 		for(; letterCount < 10; letterCount++) {
-			i2=0;
+			endLetterCount=0;
 			k=0;
 			for(;k<30;k++) {
 				if(isEndWord(rootNodeOffset)) {
-					endLetters[i2]=readChar(rootNodeOffset);
-					i2++;
+					endLetters[endLetterCount]=readChar(rootNodeOffset);
+					endLetterCount++;
 				}
 				if(isEndList(rootNodeOffset)) {
 					letters[k]=readChar(rootNodeOffset);
@@ -175,7 +175,7 @@ public class WordDictionary
 			// Negative results pick a letter that ends a word and stop; non-negative ones follow a
 			// child edge. A letter without children leads to the letterless terminator, where the
 			// word ends.
-			int index = Random.Range(-i2,k+1);
+			int index = Random.Range(-endLetterCount,k+1);
 			if(index<0) {
 				word[letterCount]=endLetters[-index-1];
 				letterCount++;
