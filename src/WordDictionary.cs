@@ -35,8 +35,7 @@ public class WordDictionary
 			input = new BinaryReader(stream);
 			// Skips a 4-byte header; the next 4 bytes give the node data length, big-endian.
 			input.ReadBytes(4);
-			var tmp = input.ReadBytes(4);
-			long size = ReadLong(tmp);
+			long size = ReadLong(input.ReadBytes(4));
 			dawg = input.ReadBytes((int)size);
 			Debug.Log("dawg is read");
 		}
@@ -118,8 +117,7 @@ public class WordDictionary
 			// Retries until the word is in the DAWG; an empty bucket makes Random.Range(0,0) give
 			// 0 and throws out of range, caught below, leaving null.
 			do {
-				int result = Random.Range (0, wordCount);
-				index = result;
+				index = Random.Range (0, wordCount);
 				word = splitCommonWords [listIndex] [index];
 			} while(LookUpWordDawg (word) == false);
 		} 
