@@ -45,15 +45,14 @@ public class TileSlotDragSession : MonoBehaviour, IDragSession {
         }
         else {
             if (!tileGrown) {
-                var tl = Singleton<InventoryDatasource>.Instance.GetTimeLeftUntilGrown(tileData);
+                var timeLeft = Singleton<InventoryDatasource>.Instance.GetTimeLeftUntilGrown(tileData);
                 // Above one hour shows hours and minutes; otherwise the span is formatted as a
                 // clock reading in mm:ss.
-                if (tl.TotalHours > 1) {
-                    tile.textMesh.text = (int)tl.TotalHours + "h " + tl.Minutes + "m";
+                if (timeLeft.TotalHours > 1) {
+                    tile.textMesh.text = (int)timeLeft.TotalHours + "h " + timeLeft.Minutes + "m";
                 }
                 else {
-                    var sss = new System.DateTime(tl.Ticks).ToString("mm:ss");
-                    tile.textMesh.text = sss;
+                    tile.textMesh.text = new System.DateTime(timeLeft.Ticks).ToString("mm:ss");
                 }
             }
         }
