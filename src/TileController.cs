@@ -252,7 +252,7 @@ public class TileController : MonoBehaviour {
 		}
 	}
 
-	private void AnimateToColor(Color color, Color color2, float duration) {
+	private void AnimateToColor(Color edgeColor, Color frontColor, float duration) {
 		if(colorTween != null) {
 			colorTween.Kill();
 			colorTween = null;
@@ -265,9 +265,9 @@ public class TileController : MonoBehaviour {
 			colorTween3.Kill();
 			colorTween3 = null;
 		}
-		colorTween = meshRenderer.material.DOColor(color, duration);
+		colorTween = meshRenderer.material.DOColor(edgeColor, duration);
 		if(meshRenderer.materials.Length > 1) {
-			colorTween2 = meshRenderer.materials[1].DOColor(color2, duration);
+			colorTween2 = meshRenderer.materials[1].DOColor(frontColor, duration);
 		}
 		if(textMeshRenderer != null) {
 			colorTween3 = textMeshRenderer.material.DOColor(Color.black, duration);
