@@ -60,7 +60,7 @@ public class TileData
 
     public Vector3 GetBoardPosition()
     {
-        return new Vector3((float)this.PositionX, (float)this.PositionY, (float)this.PositionZ);
+        return new Vector3(this.PositionX, this.PositionY, this.PositionZ);
     }
 
     public void SetPosition(int xPosition, int yPosition, int zPosition)
