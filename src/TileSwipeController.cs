@@ -38,7 +38,7 @@ public class TileSwipeController : MonoBehaviour {
 		
 			// Tracking starts only if the press hit a tile; touchId stays -1 otherwise and later
 			// frames are ignored.
-			if (m_selection.Count > 0 || (bool)m_currentlyHoveringTile) {
+			if (m_selection.Count > 0 || m_currentlyHoveringTile) {
 				touchId = 1;
 			}
 		}
