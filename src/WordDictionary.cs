@@ -133,7 +133,7 @@ public class WordDictionary
 	public string RandomCommonWord() {
 		string word = null;
 		//Bias to shorter words
-		float maxRange = Mathf.Sqrt(Mathf.Sqrt((float)commonWords.Count));
+		float maxRange = Mathf.Sqrt(Mathf.Sqrt(commonWords.Count));
 		do {
 			float range = Random.Range(0f, maxRange);
 			int index = (int)(range*range*range*range);
