@@ -25,8 +25,8 @@ public class TapDetector : Fenlera.Singleton<TapDetector>
 				m_isTapPosition = Input.mousePosition;
 
 				// Normalise for difference screen sizes.
-				m_isTapPosition.x /= (float)Screen.width;
-				m_isTapPosition.y /= (float)Screen.height;
+				m_isTapPosition.x /= Screen.width;
+				m_isTapPosition.y /= Screen.height;
 			}
 
 			// A release with no recorded press is measured against the last stored press, which
@@ -35,8 +35,8 @@ public class TapDetector : Fenlera.Singleton<TapDetector>
 				Vector2 exitPosition = Input.mousePosition;
 
 				// Normalise for difference screen sizes.
-				exitPosition.x /= (float)Screen.width;
-				exitPosition.y /= (float)Screen.height;
+				exitPosition.x /= Screen.width;
+				exitPosition.y /= Screen.height;
 
 				float distTravelled = (exitPosition - m_isTapPosition).magnitude;
 				float timeElapsed = Time.time - m_isTapTime;
