@@ -18,9 +18,9 @@ namespace TorroVel {
 		{
 			// The whole token is buffered so it can be read again through a fresh reader as the
 			// mapped type.
-			JToken jt = JToken.Load(reader);
-			using (JTokenReader jtreader = new JTokenReader(jt)) {
-				return serializer.Deserialize(jtreader, Velrono.TypeTransition(objectType));
+			JToken token = JToken.Load(reader);
+			using (JTokenReader tokenReader = new JTokenReader(token)) {
+				return serializer.Deserialize(tokenReader, Velrono.TypeTransition(objectType));
 			}
 		}
 		
