@@ -35,8 +35,7 @@ public class WordDictionary
 			input = new BinaryReader(stream);
 			// Skips a 4-byte header; the next 4 bytes give the node data length, big-endian.
 			input.ReadBytes(4);
-			var tmp = input.ReadBytes(4);
-			long size = ReadLong(tmp);
+			long size = ReadLong(input.ReadBytes(4));
 			dawg = input.ReadBytes((int)size);
 			Debug.Log("dawg is read");
 		}
@@ -118,8 +117,7 @@ public class WordDictionary
 			// Retries until the word is in the DAWG; an empty bucket makes Random.Range(0,0) give
 			// 0 and throws out of range, caught below, leaving null.
 			do {
-				int result = Random.Range (0, wordCount);
-				index = result;
+				index = Random.Range (0, wordCount);
 				word = splitCommonWords [listIndex] [index];
 			} while(LookUpWordDawg (word) == false);
 		} 
@@ -135,7 +133,7 @@ public class WordDictionary
 	public string RandomCommonWord() {
 		string word = null;
 		//Bias to shorter words
-		float maxRange = Mathf.Sqrt(Mathf.Sqrt((float)commonWords.Count));
+		float maxRange = Mathf.Sqrt(Mathf.Sqrt(commonWords.Count));
 		do {
 			float range = Random.Range(0f, maxRange);
 			int index = (int)(range*range*range*range);
@@ -152,15 +150,15 @@ public class WordDictionary
 		int[] offsets = new int[30];
 		int letterCount = 0;
 		int k = 0;
-		int i2 = 0;
+		int endLetterCount = 0;
 		int rootNodeOffset = 1;
 		for(; letterCount < 10; letterCount++) {
-			i2=0;
+			endLetterCount=0;
 			k=0;
 			for(;k<30;k++) {
 				if(isEndWord(rootNodeOffset)) {
-					endLetters[i2]=readChar(rootNodeOffset);
-					i2++;
+					endLetters[endLetterCount]=readChar(rootNodeOffset);
+					endLetterCount++;
 				}
 				if(isEndList(rootNodeOffset)) {
 					letters[k]=readChar(rootNodeOffset);
@@ -175,7 +173,7 @@ public class WordDictionary
 			// Negative results pick a letter that ends a word and stop; non-negative ones follow a
 			// child edge. A letter without children leads to the letterless terminator, where the
 			// word ends.
-			int index = Random.Range(-i2,k+1);
+			int index = Random.Range(-endLetterCount,k+1);
 			if(index<0) {
 				word[letterCount]=endLetters[-index-1];
 				letterCount++;
