@@ -39,11 +39,11 @@ namespace Fenlera
 
         private AlertViewNew CreateAndSetup(AlertViewNew alertToShow, AlertViewData data)
         {
-            var obj = Fenlera.SpawningHelper.InstantiateUnderWithIdentityTransforms(alertToShow.gameObject, alertViewParentTransform);
+            var alertObject = Fenlera.SpawningHelper.InstantiateUnderWithIdentityTransforms(alertToShow.gameObject, alertViewParentTransform);
             // Kept inactive until its turn, because CustomActivate animates a show only for an
             // object that is not active in the hierarchy.
-            obj.SetActive(false);
-            var newAlert = obj.GetComponent<AlertViewNew>();
+            alertObject.SetActive(false);
+            var newAlert = alertObject.GetComponent<AlertViewNew>();
             // Null data gives a dismissable alert with no callbacks.
             newAlert.Init(data == null ? new AlertViewData() : data);
             return newAlert;
