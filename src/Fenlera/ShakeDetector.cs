@@ -54,9 +54,9 @@ namespace Fenlera
 			var accY = acc.y;
 			var accZ = acc.z;
 
-			var vector = Mathf.Sqrt(accX * accX + accY * accY + accZ * accZ);
+			var magnitude = Mathf.Sqrt(accX * accX + accY * accY + accZ * accZ);
 
-			if (vector >= accelerometerShakeThreshold)
+			if (magnitude >= accelerometerShakeThreshold)
 			{
 				if (OnShake != null)
 				{
