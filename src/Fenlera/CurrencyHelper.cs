@@ -6,7 +6,7 @@ namespace Fenlera
 	public static class CurrencyHelper
 	{
 		// Highest volume countries: http://en.wikipedia.org/wiki/Facebook_usage_by_country#Table
-		private static readonly System.Collections.Generic.Dictionary<string, string> symbolsByCode = new System.Collections.Generic.Dictionary<string, string>
+		private static readonly System.Collections.Generic.Dictionary<string, string> currencyCodesByLocale = new System.Collections.Generic.Dictionary<string, string>
 		{
 			// America
 			{"en_US", "USD"},
@@ -39,7 +39,7 @@ namespace Fenlera
 		public static string GetCurrencyCode(string locale)
 		{
 			string code;
-			symbolsByCode.TryGetValue(locale, out code);
+			currencyCodesByLocale.TryGetValue(locale, out code);
 			if (string.IsNullOrEmpty(code))
 			{
 				Debug.LogException(new Exception("Failed to find currency code for locale - " + locale));
