@@ -57,12 +57,6 @@ namespace Fenlera
 
         public void ScheduleLocalNotification(DateTime fireDate, string notificationTitle, string notificationBody)
         {
-			int doNotDisturbStartHours = NotificationScheduler.doNotDisturbStartHours;
-			int doNotDisturbStartMinutes = NotificationScheduler.doNotDisturbStartMinutes;
-
-			int doNotDisturbEndHours = NotificationScheduler.doNotDisturbEndHours;
-			int doNotDisturbEndMinutes = NotificationScheduler.doNotDisturbEndMinutes;
-
 			TimeSpan doNotDisturbStart = new TimeSpan(doNotDisturbStartHours, doNotDisturbStartMinutes, 0);
 			TimeSpan doNotDisturbEnd = new TimeSpan(doNotDisturbEndHours, doNotDisturbEndMinutes, 0);
 
