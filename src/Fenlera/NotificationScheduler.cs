@@ -76,7 +76,7 @@ namespace Fenlera
 			}
 
 			Debug.Log("Schedule notification " + fireDate.ToShortDateString() + " " + fireDate.ToShortTimeString() + "\n" + notificationBody);
-            var timeToSecondsUntilFireDate = fireDate - DateTime.Now;
+            var timeUntilFireDate = fireDate - DateTime.Now;
 
 #if UNITY_ANDROID
 
@@ -85,7 +85,7 @@ namespace Fenlera
 			{
 				using (var activityLocalNotificationHandlerClass = new AndroidJavaClass("se.meldenix.wordbrain.notification.LocalNotificationHandler"))
 				{
-					activityLocalNotificationHandlerClass.CallStatic("scheduleNotification", currentActivity, (int)timeToSecondsUntilFireDate.TotalSeconds, notificationTitle, notificationBody);
+					activityLocalNotificationHandlerClass.CallStatic("scheduleNotification", currentActivity, (int)timeUntilFireDate.TotalSeconds, notificationTitle, notificationBody);
 				}
 			}
 #endif
