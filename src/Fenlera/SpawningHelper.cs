@@ -8,7 +8,7 @@ namespace Fenlera
 		// Instantiates a prefab with the prefab's current rotation, position, and scale.
 		public static GameObject InstantiateUnderWithPrefabTransforms(GameObject prefab, Transform transform)
 		{
-			GameObject instantiatedObject = (GameObject)UnityEngine.Object.Instantiate (prefab);
+			GameObject instantiatedObject = UnityEngine.Object.Instantiate (prefab);
 			// Parent first, then copy the local values. The parent setter keeps the world pose, so
 			// local values copied before reparenting would be changed by it.
 			instantiatedObject.transform.parent = transform;
@@ -33,11 +33,11 @@ namespace Fenlera
 			// root with an identity pose.
 			if (transform != null)
 			{
-				instantiatedObject = (GameObject)UnityEngine.Object.Instantiate (prefab, transform.position, transform.rotation);
+				instantiatedObject = UnityEngine.Object.Instantiate (prefab, transform.position, transform.rotation);
 			}
 			else
 			{
-				instantiatedObject = (GameObject)UnityEngine.Object.Instantiate (prefab, Vector3.zero, Quaternion.identity);
+				instantiatedObject = UnityEngine.Object.Instantiate (prefab, Vector3.zero, Quaternion.identity);
 			}
 
 			// With worldPositionStays false the local values are kept rather than recalculated.
@@ -67,11 +67,11 @@ namespace Fenlera
 			// values matter.
 			if (transform != null)
 			{
-				instantiatedObject = (GameObject)UnityEngine.Object.Instantiate (prefab, transform.position, transform.rotation);
+				instantiatedObject = UnityEngine.Object.Instantiate (prefab, transform.position, transform.rotation);
 			}
 			else
 			{ 
-				instantiatedObject = (GameObject)UnityEngine.Object.Instantiate (prefab, worldPosition, worldRotation);
+				instantiatedObject = UnityEngine.Object.Instantiate (prefab, worldPosition, worldRotation);
 			}
 
 			// Position and rotation are applied after parenting so that they stay in world space.
