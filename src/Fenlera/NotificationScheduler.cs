@@ -57,12 +57,6 @@ namespace Fenlera
 
         public void ScheduleLocalNotification(DateTime fireDate, string notificationTitle, string notificationBody)
         {
-			int doNotDisturbStartHours = NotificationScheduler.doNotDisturbStartHours;
-			int doNotDisturbStartMinutes = NotificationScheduler.doNotDisturbStartMinutes;
-
-			int doNotDisturbEndHours = NotificationScheduler.doNotDisturbEndHours;
-			int doNotDisturbEndMinutes = NotificationScheduler.doNotDisturbEndMinutes;
-
 			TimeSpan doNotDisturbStart = new TimeSpan(doNotDisturbStartHours, doNotDisturbStartMinutes, 0);
 			TimeSpan doNotDisturbEnd = new TimeSpan(doNotDisturbEndHours, doNotDisturbEndMinutes, 0);
 
@@ -82,7 +76,7 @@ namespace Fenlera
 			}
 
 			Debug.Log("Schedule notification " + fireDate.ToShortDateString() + " " + fireDate.ToShortTimeString() + "\n" + notificationBody);
-            var timeToSecondsUntilFireDate = fireDate - DateTime.Now;
+            var timeUntilFireDate = fireDate - DateTime.Now;
 
 #if UNITY_ANDROID
 
@@ -91,7 +85,7 @@ namespace Fenlera
 			{
 				using (var activityLocalNotificationHandlerClass = new AndroidJavaClass("se.meldenix.wordbrain.notification.LocalNotificationHandler"))
 				{
-					activityLocalNotificationHandlerClass.CallStatic("scheduleNotification", currentActivity, (int)timeToSecondsUntilFireDate.TotalSeconds, notificationTitle, notificationBody);
+					activityLocalNotificationHandlerClass.CallStatic("scheduleNotification", currentActivity, (int)timeUntilFireDate.TotalSeconds, notificationTitle, notificationBody);
 				}
 			}
 #endif
