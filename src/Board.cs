@@ -29,11 +29,11 @@ public class Board : Fenlera.Singleton<Board> {
 		char letter;
 		do {
 			letter = letterBag[Random.Range(0, letterBag.Length)];
-		} while(IsVocal(letter) && Random.value >= rateModifier);
+		} while(IsVowel(letter) && Random.value >= rateModifier);
 		return letter;
 	}
 
-	public static bool IsVocal(char letter) {
+	public static bool IsVowel(char letter) {
 		return "AEIOU".IndexOf(letter) >= 0;
 	}
 }

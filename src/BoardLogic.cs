@@ -751,7 +751,7 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
     }
     
     int RecursiveFindMoveWithTile(ref TileController[] tileSequence, TileController addedTile, int sequenceIndex,
-        int minLength, int maxLength, StringBuilder stringBuilder, bool foundVocal, bool foundConsonant)
+        int minLength, int maxLength, StringBuilder stringBuilder, bool foundVowel, bool foundConsonant)
     {
         if (sequenceIndex >= maxLength)
         {
@@ -761,9 +761,9 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
         int completedWordLength = 0;
 
         stringBuilder.Append(tileSequence[sequenceIndex].tileData.Letter);
-        if (Board.IsVocal(tileSequence[sequenceIndex].tileData.Letter))
+        if (Board.IsVowel(tileSequence[sequenceIndex].tileData.Letter))
         {
-            foundVocal = true;
+            foundVowel = true;
         }
         else
         {
@@ -775,7 +775,7 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
         // A hit needs at least minLength letters and both a vowel and a consonant, and is only
         // accepted once the inventory tile has been used.
         if (sequenceIndex >= (minLength - 1) 
-			&& foundVocal && foundConsonant
+			&& foundVowel && foundConsonant
             && addedTile == null 
 			&& Fenlera.Singleton<Board>.Instance.dictionary.LookUpWordDawg(tileString))
         {
@@ -818,7 +818,7 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
                         addedTile.tileData.PositionY = (int)slotPosition.y;
                         addedTile.tileData.PositionZ = (int)slotPosition.z;
 
-                        completedWordLength = RecursiveFindMoveWithTile(ref tileSequence, null, sequenceIndex + 1, minLength, maxLength, stringBuilder, foundVocal, foundConsonant);
+                        completedWordLength = RecursiveFindMoveWithTile(ref tileSequence, null, sequenceIndex + 1, minLength, maxLength, stringBuilder, foundVowel, foundConsonant);
                         // Any returned length of minLength or more is a found word and ends the
                         // search.
                         if (completedWordLength > (minLength - 1))
@@ -858,7 +858,7 @@ public class BoardLogic : MonoBehaviour, ITileDragListener
                 if (!previouslyUsed)
                 {
                     tileSequence[sequenceIndex + 1] = neighbour;
-                    completedWordLength = RecursiveFindMoveWithTile(ref tileSequence, addedTile, sequenceIndex + 1, minLength, maxLength, stringBuilder, foundVocal, foundConsonant);
+                    completedWordLength = RecursiveFindMoveWithTile(ref tileSequence, addedTile, sequenceIndex + 1, minLength, maxLength, stringBuilder, foundVowel, foundConsonant);
                     if (completedWordLength > (minLength - 1))
                     {
                         return completedWordLength;

@@ -100,7 +100,7 @@ public class Inventory
                 int vowelCount = 0;
                 foreach (TileData usableTile in this.UsableTiles)
                 {
-                    if (Board.IsVocal(usableTile.Letter))
+                    if (Board.IsVowel(usableTile.Letter))
                     {
                         vowelCount++;
                     }

@@ -116,7 +116,7 @@ public class SystemsTests
 	[InlineData('a', false)]
 	public void VowelsAreTheUpperCaseAEIOU(char letter, bool vowel)
 	{
-		Assert.Equal(vowel, Board.IsVocal(letter));
+		Assert.Equal(vowel, Board.IsVowel(letter));
 	}
 
 	// A drawn vowel is kept with the rate modifier's probability: never at 0, always at 1.
@@ -126,8 +126,8 @@ public class SystemsTests
 		Board board = NewBoard();
 		char[] noVowels = Enumerable.Range(0, 300).Select(i => board.GetRandomLetter(0f)).ToArray();
 		char[] all = Enumerable.Range(0, 300).Select(i => board.GetRandomLetter()).ToArray();
-		Assert.DoesNotContain(noVowels, Board.IsVocal);
-		Assert.Contains(all, Board.IsVocal);
+		Assert.DoesNotContain(noVowels, Board.IsVowel);
+		Assert.Contains(all, Board.IsVowel);
 		Assert.All(all.Concat(noVowels), c => Assert.InRange(c, 'A', 'Z'));
 	}
 
