@@ -112,7 +112,6 @@ public class BonzaiController : MonoBehaviour
 			// NEXT_REWARD_HOURS is absent (0.03 × 0.25 h = 27 s). With 4 h configured, a drop
 			// removes 0.12 h (7.2 min).
 			double timePercentPerWater = 0.03f;
-			float rewardHours;
 
 			float? configuredPercent = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("TIME_PERCENT_PER_WATER");
 			if (configuredPercent.HasValue)
@@ -122,7 +121,7 @@ public class BonzaiController : MonoBehaviour
 			long ticksPerWater = TimeSpan.FromHours(timePercentPerWater * 0.25).Ticks;
 
 			float? configuredRewardHours = Singleton<AppConfiguration>.Instance.GetConfigurationFloat("NEXT_REWARD_HOURS");
-			rewardHours = configuredRewardHours.GetValueOrDefault();
+			float rewardHours = configuredRewardHours.GetValueOrDefault();
 			if (configuredRewardHours.HasValue)
 			{
 				ticksPerWater = TimeSpan.FromHours(timePercentPerWater * rewardHours).Ticks;
